@@ -8,7 +8,6 @@
 using System;
 using System.Text;
 
-using Sysalin.FastInfoset.Support;
 
 namespace Sysalin.FastInfoset
 {

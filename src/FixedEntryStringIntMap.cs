@@ -7,7 +7,6 @@
 namespace Sysalin.FastInfoset
 {
 	using System;
-	using KeyIntMap = Sysalin.FastInfoset.KeyIntMap;
 	
 	internal sealed class FixedEntryStringIntMap : StringIntMap
 	{

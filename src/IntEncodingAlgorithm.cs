@@ -8,7 +8,6 @@
 namespace Sysalin.FastInfoset
 {
 	using System;
-	using SupportClass = Sysalin.FastInfoset.SupportClass;
 	
 	internal class IntEncodingAlgorithm:IntegerEncodingAlgorithm
 	{

@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 
-using Sysalin.FastInfoset.Support;
 
 namespace Sysalin.FastInfoset
 {

@@ -8,7 +8,6 @@
 namespace Sysalin.FastInfoset
 {
 	using System;
-	using KeyIntMap = Sysalin.FastInfoset.KeyIntMap;
 	
 	internal class StringIntMap : KeyIntMap
 	{

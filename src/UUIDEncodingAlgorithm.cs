@@ -9,7 +9,6 @@
 using System;
 using System.Text;
 
-using Sysalin.FastInfoset.Support;
 
 namespace Sysalin.FastInfoset
 {

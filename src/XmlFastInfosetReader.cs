@@ -1859,8 +1859,9 @@ namespace Sysalin.FastInfoset
                 case COMMENT:
                 case CDATA:
                 case SPACE:
-                    // Text-like nodes report one level below the parser's stack count. Their value
-                    // is fetched lazily by Data or Value.
+                    // Text-like nodes have no name and report one level below the parser's stack
+                    // count. Their value is fetched lazily by Data or Value.
+                    _qName = __emptyQName;
                     _depthIncrement = 1;
                     break;
                 case END_DOCUMENT:
