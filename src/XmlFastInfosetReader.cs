@@ -681,9 +681,10 @@ namespace Sysalin.FastInfoset
 
                 // Both caches are cleared so that Data and Value decode this attribute rather than
                 // return the previous node's value. A null _dataAsString is what sends Value into
-                // ReadAttributeValue.
+                // ReadAttributeValue. A binary read of another node is dropped.
                 _data = null;
                 _dataAsString = null;
+                _base64Block = null;
             }
             else if (i == -1)
             {
@@ -974,30 +975,27 @@ namespace Sysalin.FastInfoset
 
             // if we already have contentsas data decode that
             byte[] bytes = null;
-            // Content already decoded to bytes is returned straight away, without the trailing
-            // Read below, so the reader stays on that text node in this case.
+            // Content already decoded to bytes is taken as it is; only text is decoded.
             if (Data is byte[])
             {
                 bytes = (byte[])Data;
-                if (bytes != null)
-                {
-                    return bytes;
-                }
             }
-
-            String value = Value;
-            if (value == null)
+            else
             {
-                return null;
+                String value = Value;
+                if (value == null)
+                {
+                    return null;
+                }
+
+                // The text is decoded with entry 0 of the built-in algorithm table, whose result
+                // this method casts to byte[]. Changing that table's order changes what this
+                // method decodes.
+                EncodingAlgorithm hexAlgorithm = BuiltInEncodingAlgorithmFactory.table[0];
+
+                char[] charText = value.ToCharArray();
+                bytes = (byte[])hexAlgorithm.convertFromCharacters(charText, 0, charText.Length);
             }
-
-            // The text is decoded with entry 0 of the built-in algorithm table, whose result this
-            // method casts to byte[]. Changing that table's order changes what this method
-            // decodes.
-            EncodingAlgorithm hexAlgorithm = BuiltInEncodingAlgorithmFactory.table[0];
-
-            char[] charText = value.ToCharArray();
-            bytes = (byte[])hexAlgorithm.convertFromCharacters(charText, 0, charText.Length);
 
             // As in ReadBase64, element text is consumed so the reader moves on, while attribute
             // values keep the reader on the attribute.
@@ -1372,7 +1370,10 @@ namespace Sysalin.FastInfoset
                 // When the parser reports attributes it calls ReadAttributeValue, which returns
                 // false unless the reader is on an attribute node, ending the loop. Otherwise Read
                 // moves to the next node, and the loop stops at an element boundary or at the end.
-                bool retval = AttributeCount != 0 ? ReadAttributeValue() : Read();
+                // The string conversion above has already read past the text, up to such a
+                // boundary, which the loop then stops at without reading on.
+                bool retval = AttributeCount != 0 ? ReadAttributeValue() :
+                    (NodeType == System.Xml.XmlNodeType.EndElement || NodeType == System.Xml.XmlNodeType.Element || Read());
                 if (!retval)
                 {
                     break;
@@ -1446,10 +1447,10 @@ namespace Sysalin.FastInfoset
                 }
             }
 
-            // Conversion is needed only when the decoded object cannot be assigned to the
-            // requested type. Text 3 requested as int[] is parsed by the int algorithm into an
-            // array, while an already decoded int[] passes straight through.
-            if (!type.IsAssignableFrom(valueAsObject.GetType()))
+            // Conversion is needed only when there is no decoded object (a text attribute) or it
+            // cannot be assigned to the requested type. Text 3 requested as int[] is parsed by the
+            // int algorithm into an array, while an already decoded int[] passes straight through.
+            if (valueAsObject == null || !type.IsAssignableFrom(valueAsObject.GetType()))
             {
                 // Conversion always starts from the string form in Value, even when Data decoded
                 // an object of another type.
@@ -1595,9 +1596,14 @@ namespace Sysalin.FastInfoset
                 count -= copyLength;
 
                 // A fully consumed block is released so the next iteration or call decodes the
-                // following node.
+                // following node. An attribute value has no following node: its spent block is
+                // kept, so later calls return 0 until the reader moves.
                 if (_blockOffset >= _base64Block.Length)
                 {
+                    if (_currentAttributeIndex >= 0)
+                    {
+                        return decodedDataLength;
+                    }
                     _base64Block = null;
                     _blockOffset = 0;
                 }
@@ -1639,6 +1645,10 @@ namespace Sysalin.FastInfoset
 
                 if (_blockOffset >= _base64Block.Length)
                 {
+                    if (_currentAttributeIndex >= 0)
+                    {
+                        return decodedDataLength;
+                    }
                     _base64Block = null;
                     _blockOffset = 0;
                 }
@@ -1749,19 +1759,17 @@ namespace Sysalin.FastInfoset
 
         public override int ReadElementContentAsBinHex(byte[] buffer, int index, int count)
         {
-            // Consumes an end tag found before copying, without checking for leftover bytes. After
-            // copying, it also reads past a following end tag, so the last call of a loop may
-            // return data and leave the reader after the element.
+            // As ReadElementContentAsBase64: at an EndElement with no leftover bytes, consumes the
+            // end tag and returns 0, which ends the usual caller loop.
             if (MoveToContent() == XmlNodeType.EndElement)
             {
-                Read();
-                return 0;
+                if (_base64Block == null)
+                {
+                    Read();
+                    return 0;
+                }
             }
             int len = ReadContentAsBinHex(buffer, index, count);
-            if (MoveToContent() == XmlNodeType.EndElement)
-            {
-                Read();
-            }
             return len;
         }
 
@@ -1822,6 +1830,7 @@ namespace Sysalin.FastInfoset
 
             _dataAsString = null;
             _data = null;
+            _base64Block = null;
             _hasValue = _internalParser.hasValue();
             // An event code outside the map puts the reader into Error with node type None, and no
             // name or value is set.

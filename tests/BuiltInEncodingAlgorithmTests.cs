@@ -219,25 +219,37 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Throws<FormatException>(() => BuiltInEncodingAlgorithmFactory.table[index].convertFromCharacters(ch, 0, ch.Length));
         }
 
-        [Fact]
-        public void Base64ReadersHandOutEveryByteOnceInPieces()
+        [Theory]
+        [InlineData(3)]
+        [InlineData(4)]
+        public void Base64ComesOutOfTheReaderFactoryInPieces(int count)
         {
-            BASE64EncodingAlgorithm a = BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm;
-            Assert.True(a.CanStream);
+            Assert.True(BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm.CanStream);
             byte[] data = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
             // "AQIDBAUGBwgJCg==": groups of 3, 3, 3 and 1 bytes, with whitespace inside.
-            char[] text = (" " + Convert.ToBase64String(data).Insert(4, "\n ").Insert(10, "\t") + " ").ToCharArray();
+            string text = " " + Convert.ToBase64String(data).Insert(4, "\n ").Insert(10, "\t") + " ";
+            MemoryStream ms = new MemoryStream();
+            StAXDocumentSerializer w = new StAXDocumentSerializer(ms);
+            w.writeStartDocument();
+            w.writeStartElement("r");
+            w.writeOctets(data, 0, data.Length);
+            w.writeComment("");
+            w.writeCharacters(text);
+            w.writeEndElement();
+            w.writeEndDocument();
 
-            foreach (int count in new[] { 3, 4 })
-            {
-                BuiltInAlgorithmContentReader<byte> content = new BuiltInAlgorithmContentReader<byte>();
-                content.Init(a, data, 0, data.Length);
-                Assert.Equal(data, ReadAll(content, count));
-
-                BuiltInAlgorithmTextReader<byte> reader = new BuiltInAlgorithmTextReader<byte>();
-                reader.Init(a, text, 0, text.Length);
-                Assert.Equal(data, ReadAll(reader, count));
-            }
+            StAXDocumentParser parser = new StAXDocumentParser(new MemoryStream(ms.ToArray()), new System.Xml.NameTable());
+            BuiltInAlgorithmReaderFactory factory = new BuiltInAlgorithmReaderFactory(parser);
+            parser.next();
+            Assert.Equal(XMLStreamConstants.CHARACTERS, parser.next());
+            IContentReader<byte> content = factory.ReadBase64();
+            Assert.IsType<BuiltInAlgorithmContentReader<byte>>(content);
+            Assert.Equal(data, ReadAll(content, count));
+            parser.next();
+            Assert.Equal(XMLStreamConstants.CHARACTERS, parser.next());
+            IContentReader<byte> reader = factory.ReadBase64();
+            Assert.IsType<BuiltInAlgorithmTextReader<byte>>(reader);
+            Assert.Equal(data, ReadAll(reader, count));
         }
 
         private static byte[] ReadAll(IContentReader<byte> reader, int count)

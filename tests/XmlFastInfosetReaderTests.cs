@@ -4,7 +4,9 @@
  * through the typed and binary reads; then the reader's error paths.
  */
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Xunit;
 
@@ -116,6 +118,209 @@ namespace Sysalin.FastInfoset.Tests
             XmlDocument actual = new XmlDocument();
             actual.Load(XmlFastInfosetReader.Create(new MemoryStream(Encode(Sample))));
             Assert.Equal(expected.OuterXml, actual.OuterXml);
+        }
+        static readonly byte[] Octets = { 0, 1, 2, 250, 255 };
+
+        /// <summary> Typed values in attributes and elements, as algorithm data or as text.</summary>
+        static byte[] TypedDocument(bool asText)
+        {
+            object[] values = { new short[] { 7 }, new int[] { -5 }, new long[] { long.MinValue }, new bool[] { true }, new float[] { 1.5f }, new double[] { 2.5 } };
+            string[] texts = { "7", "-5", "-9223372036854775808", "true", "1.5", "2.5" };
+            string[] names = { "s", "i", "l", "b", "f", "d" };
+            int[] ids = { 2, 3, 4, 5, 6, 7 };
+            MemoryStream ms = new MemoryStream();
+            StAXDocumentSerializer w = new StAXDocumentSerializer(ms);
+            w.writeStartDocument();
+            w.writeStartElement("root");
+            for (int i = 0; i < names.Length; i++)
+            {
+                if (asText) w.writeAttribute(names[i], texts[i].ToCharArray());
+                else w.writeAttributeData("", "", names[i], null, ids[i], values[i]);
+            }
+            if (asText)
+            {
+                w.writeAttribute("b64", Convert.ToBase64String(Octets).ToCharArray());
+                w.writeAttribute("hex", Convert.ToHexString(Octets).ToCharArray());
+            }
+            else
+            {
+                w.writeAttributeData("", "", "b64", null, 1, Octets);
+                w.writeAttributeData("", "", "hex", null, 0, Octets);
+            }
+            for (int i = 0; i < names.Length; i++)
+            {
+                w.writeStartElement(names[i]);
+                if (asText) w.writeCharacters(texts[i]);
+                else w.writeData(ids[i], values[i], 0, 1);
+                w.writeEndElement();
+            }
+            w.writeStartElement("ia");
+            if (asText) w.writeCharacters("1 2 3");
+            else w.writeData(3, new int[] { 1, 2, 3 }, 0, 3);
+            w.writeEndElement();
+            foreach (string name in new[] { "b64", "hex", "b64b", "hexb" })
+            {
+                w.writeStartElement(name);
+                if (!asText) w.writeData(name.StartsWith("b64") ? 1 : 0, Octets, 0, Octets.Length);
+                else w.writeCharacters(name.StartsWith("b64") ? Convert.ToBase64String(Octets) : Convert.ToHexString(Octets));
+                w.writeEndElement();
+            }
+            w.writeEndElement();
+            w.writeEndDocument();
+            return ms.ToArray();
+        }
+
+        static XmlFastInfosetReader Next(XmlFastInfosetReader r, string name)
+        {
+            while (!(r.NodeType == XmlNodeType.Element && r.Name == name))
+                Assert.True(r.Read());
+            return r;
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReadsTypedArrays(bool asText)
+        {
+            XmlFastInfosetReader r = Open(TypedDocument(asText));
+            r.Read();
+            Assert.True(r.MoveToAttribute("s")); Assert.Equal(new short[] { 7 }, r.ReadAsShort());
+            Assert.True(r.MoveToAttribute("l")); Assert.Equal(new long[] { long.MinValue }, r.ReadAsLong());
+            Assert.True(r.MoveToAttribute("b")); Assert.Equal(new[] { true }, r.ReadAsBoolean());
+            Assert.True(r.MoveToAttribute("f")); Assert.Equal(1.5f, r.ReadAs<float>());
+            Assert.Equal(new[] { -5 }, Next(r, "i").ReadAsInt());
+            Assert.Equal(new[] { 1.5f }, Next(r, "f").ReadAsFloat());
+            Assert.Equal(new[] { 2.5 }, Next(r, "d").ReadAsDouble());
+            Assert.Equal(new[] { 1, 2, 3 }, Next(r, "ia").ReadAs<int[]>());
+            Assert.Equal(XmlNodeType.EndElement, r.NodeType);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReadsContentAsScalars(bool asText)
+        {
+            XmlFastInfosetReader r = Open(TypedDocument(asText));
+            r.Read();
+            r.MoveToAttribute("s"); Assert.Equal(7, r.ReadContentAsShort());
+            r.MoveToAttribute("i"); Assert.Equal(-5, r.ReadContentAsInt());
+            r.MoveToAttribute("l"); Assert.Equal(long.MinValue, r.ReadContentAsLong());
+            r.MoveToAttribute("b"); Assert.True(r.ReadContentAsBoolean());
+            r.MoveToAttribute("f"); Assert.Equal(1.5f, r.ReadContentAsFloat());
+            r.MoveToAttribute("d"); Assert.Equal(2.5, r.ReadContentAsDouble());
+            r.MoveToElement();
+            r.Read();
+            Assert.Equal(7, r.ReadElementContentAsShort("s"));
+            Assert.Equal(-5, r.ReadElementContentAsInt("i", ""));
+            Assert.Equal(long.MinValue, r.ReadElementContentAsLong());
+            Assert.True(r.ReadElementContentAs<bool>("b"));
+            Assert.Equal(1.5f, r.ReadElementContentAsFloat("f", ""));
+            Assert.Equal(2.5, r.ReadElementContentAsDouble("d"));
+            Assert.Equal(new[] { 1, 2, 3 }, r.ReadElementContentAs<int[]>());
+            Assert.Equal("b64", r.Name);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReadsBinaryContent(bool asText)
+        {
+            XmlFastInfosetReader r = Open(TypedDocument(asText));
+            r.Read();
+            r.MoveToAttribute("b64"); Assert.Equal(Octets, r.ReadBase64());
+            r.MoveToAttribute("hex"); Assert.Equal(Octets, r.ReadBinHex());
+            r.MoveToAttribute("b64"); Assert.Equal(Octets, ReadAll((b, i, n) => r.ReadContentAsBase64(b, i, n)));
+            r.MoveToAttribute("hex"); Assert.Equal(Octets, ReadAll((b, i, n) => r.ReadContentAsBinHex(b, i, n)));
+            Assert.Equal(Octets, Next(r, "b64").ReadBase64());
+            Assert.Equal(Octets, Next(r, "hex").ReadBinHex());
+            Next(r, "b64b");
+            Assert.Equal(Octets, ReadAll((b, i, n) => r.ReadElementContentAsBase64(b, i, n)));
+            Assert.Equal(Octets, ReadAll((b, i, n) => r.ReadElementContentAsBinHex(b, i, n)));
+            Assert.Equal(XmlNodeType.EndElement, r.NodeType);
+            Assert.Equal("root", r.Name);
+        }
+
+        static Exception ReadToEnd(XmlFastInfosetReader r)
+        {
+            Exception e = Record.Exception(() => { while (r.Read()) { } });
+            Assert.Equal(ReadState.Error, r.ReadState);
+            return e;
+        }
+
+        [Fact]
+        public void StreamErrorsPutTheReaderInError()
+        {
+            byte[] document = Encode(Sample);
+            Assert.IsType<FastInfosetException>(ReadToEnd(Open(System.Text.Encoding.UTF8.GetBytes(Sample))));
+            Assert.IsType<EndOfStreamException>(ReadToEnd(Open(document.Take(document.Length / 2).ToArray())));
+
+            MemoryStream ms = new MemoryStream();
+            StAXDocumentSerializer w = new StAXDocumentSerializer(ms);
+            w.writeStartDocument();
+            w.writeStartElement("r");
+            w.writeAttribute("a", "1".ToCharArray());
+            w.writeAttribute("a", "2".ToCharArray());
+            w.writeEndElement();
+            w.writeEndDocument();
+            Assert.IsType<FastInfosetException>(ReadToEnd(Open(ms.ToArray())));
+        }
+
+        [Fact]
+        public void LimitsAreEnforced()
+        {
+            byte[] document = Encode("<a><b><c>0123456789</c></b></a>");
+            XmlFastInfosetReader r = Open(document);
+            r.MaxDepth = 2;
+            while (r.Read()) { }
+            r = Open(document);
+            r.MaxDepth = 1;
+            Assert.IsType<FastInfosetException>(ReadToEnd(r));
+            Assert.Equal("b", r.Name);
+
+            r = Open(document);
+            r.MaxNodeContentLength = 9;
+            Assert.IsType<FastInfosetException>(ReadToEnd(r));
+            Assert.Equal("c", r.Name);
+        }
+
+        [Fact]
+        public void UnregisteredExternalVocabularyFails()
+        {
+            SerializerVocabulary vocabulary = new SerializerVocabulary();
+            vocabulary.SetReferencedVocabulary("urn:v", new SerializerVocabulary(), false);
+            MemoryStream ms = new MemoryStream();
+            StAXDocumentSerializer w = new StAXDocumentSerializer(ms);
+            w.setVocabulary(vocabulary);
+            w.writeStartDocument();
+            w.writeStartElement("r");
+            w.writeEndElement();
+            w.writeEndDocument();
+            Assert.IsType<IOException>(ReadToEnd(Open(ms.ToArray())));
+            StAXDocumentParser parser = new StAXDocumentParser(new MemoryStream(ms.ToArray()), new NameTable());
+            parser.setExternalVocabularies(new Hashtable { { "urn:other", new ParserVocabulary() } });
+            Assert.Throws<FastInfosetException>(() => parser.next());
+        }
+
+        [Fact]
+        public void ReadElementContentAsRefusesAnotherElement()
+        {
+            XmlFastInfosetReader r = Open(Encode("<a><b>1</b></a>"));
+            r.Read();
+            Assert.Throws<XmlException>(() => r.ReadElementContentAsInt("b"));
+            Assert.Throws<XmlException>(() => r.ReadElementContentAsInt("a", "urn:other"));
+            Assert.Equal("a", r.Name);
+            r.Read();
+            Assert.Equal(1, r.ReadElementContentAsInt("b"));
+        }
+
+        /// <summary> Reads in pieces of two bytes until a read returns 0.</summary>
+        static byte[] ReadAll(Func<byte[], int, int, int> read)
+        {
+            byte[] buffer = new byte[64];
+            int length = 0, n;
+            while ((n = read(buffer, length, 2)) > 0)
+                length += n;
+            return buffer.Take(length).ToArray();
         }
     }
 }
