@@ -562,10 +562,10 @@ namespace Sysalin.FastInfoset
 		/// </param>
 		internal void  encodeFourBitCharacters(int id, int[] table, char[] ch, int start, int length)
 		{
-			// The 0x10 bit separates chunks under the limit from longer ones. The alphabet id is
-			// then shifted left two places into _b so the length written on the seventh bit shares
-			// that octet with it.
-			_b = (length < characterContentChunkSizeContraint)?0x98:0x88;
+			// The chunk is not added to the character content table (no 0x10 bit), since this
+			// encoder does not add it to its own. The alphabet id is then shifted left two places
+			// into _b so the length written on the seventh bit shares that octet with it.
+			_b = 0x88;
 			write(_b);
 			
 			// Write the alpabet table identifier
@@ -598,8 +598,9 @@ namespace Sysalin.FastInfoset
 			// The id, offset by 32, is split over two octets: its top two bits fill the low bits
 			// of this header and its low six bits the top of the next octet, beside the length.
 			// Example: table index 0 becomes 32, giving (32 & 0xC0) >> 6 = 0 here and (32 & 0x3F)
-			// << 2 = 0x80 in _b.
-			_b = (length < characterContentChunkSizeContraint)?0x98:0x88;
+			// << 2 = 0x80 in _b. As in encodeFourBitCharacters, the chunk is not added to the
+			// character content table.
+			_b = 0x88;
 			_b |= (index & 0xC0) >> 6;
 			write(_b);
 			
@@ -1857,9 +1858,11 @@ namespace Sysalin.FastInfoset
 			if (octets2 > 0)
 			{
 				// The last partial octet is filled with 1 bits: with 4 bits used, (1 << 4) - 1 =
-				// 0x0F is ORed in before writing.
+				// 0x0F is ORed in before writing. _b is then cleared, so that an octet of all 1
+				// bits is not taken for a held termination.
 				_b |= ((1 << (8 - octets2)) - 1);
 				write(_b);
+				_b = 0;
 			}
 		}
 		
