@@ -1868,8 +1868,11 @@ namespace Sysalin.FastInfoset
                 case COMMENT:
                 case CDATA:
                 case SPACE:
-                    // Text-like nodes have no name and report one level below the parser's stack
-                    // count. Their value is fetched lazily by Data or Value.
+                case ENTITY_REFERENCE:
+                case DTD:
+                    // Text-like nodes, entity references and the document type declaration have
+                    // no name here and report one level below the parser's stack count. Their
+                    // value is fetched lazily by Data or Value.
                     _qName = __emptyQName;
                     _depthIncrement = 1;
                     break;
@@ -1883,9 +1886,7 @@ namespace Sysalin.FastInfoset
                 case START_DOCUMENT:
                 // These events leave _qName as it was, so Name still shows the previous node's
                 // name.
-                case ENTITY_REFERENCE:
                 case ATTRIBUTE:
-                case DTD:
                     break;
                 default:
                     break;

@@ -313,6 +313,40 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal(1, r.ReadElementContentAsInt("b"));
         }
 
+        [Fact]
+        public void ReadsDocumentTypeAndEntityReference()
+        {
+            // The writer has neither, so the Encoder's parts write them as the format has them.
+            MemoryStream ms = new MemoryStream();
+            Encoder e = new Encoder();
+            e.setOutputStream(ms);
+            e.encodeHeader(false);
+            e.encodeInitialVocabulary();
+            e.write(EncodingConstants.DOCUMENT_TYPE_DECLARATION | EncodingConstants.DOCUMENT_TYPE_SYSTEM_IDENTIFIER_FLAG);
+            e.encodeIdentifyingNonEmptyStringOnFirstBit("r.dtd", new StringIntMap());
+            e.encodeProcessingInstruction("inside", "dtd");
+            e.write(EncodingConstants.TERMINATOR);
+            e._b = 0;
+            e.encodeElementQualifiedNameOnThirdBit("", "", "r");
+            e.write(EncodingConstants.UNEXPANDED_ENTITY_REFERENCE | EncodingConstants.UNEXPANDED_ENTITY_PUBLIC_IDENTIFIER_FLAG);
+            e.encodeIdentifyingNonEmptyStringOnFirstBit("ent", e._v.otherNCName);
+            e.encodeIdentifyingNonEmptyStringOnFirstBit("-//ent", new StringIntMap());
+            e.encodeCharacters("t".ToCharArray(), 0, 1);
+            e.encodeElementTermination();
+            e.encodeDocumentTermination();
+
+            XmlReader r = Open(ms.ToArray());
+            string nodes = "";
+            while (r.Read())
+                nodes += r.NodeType + ":" + r.Depth + " ";
+            Assert.Equal("DocumentType:0 Element:0 EntityReference:1 Text:1 EndElement:0 ", nodes);
+
+            // An octet that starts no item.
+            byte[] document = ms.ToArray();
+            document[Array.IndexOf(document, (byte)(EncodingConstants.UNEXPANDED_ENTITY_REFERENCE | 1))] = 0xC0;
+            Assert.IsType<FastInfosetException>(ReadToEnd(Open(document)));
+        }
+
         /// <summary> Reads in pieces of two bytes until a read returns 0.</summary>
         static byte[] ReadAll(Func<byte[], int, int, int> read)
         {
