@@ -156,10 +156,7 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal("one", parser.getAttributeText("urn:p", "a"));
             Assert.Equal(XMLStreamConstants.CHARACTERS, parser.next());
             Assert.Equal("one", parser.getText());
-
-            parser = new StAXDocumentParser(new MemoryStream(document), new NameTable());
-            parser.setExternalVocabularies(new Hashtable());
-            Assert.Throws<FastInfosetException>(() => parser.next());
+            // Without the registration: XmlFastInfosetReaderTests.UnregisteredExternalVocabularyFails.
         }
         /// <summary> A caller's algorithm: a DateTime as its ticks in eight octets.</summary>
         class TicksAlgorithm : EncodingAlgorithm
