@@ -2033,7 +2033,7 @@ namespace Sysalin.FastInfoset
 				}
 				else
 				{
-					return - 1;
+					return 0;
 				}
 			}
 		}

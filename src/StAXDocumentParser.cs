@@ -348,6 +348,12 @@ namespace Sysalin.FastInfoset{
 						_attributes.Add(new AttributeItem(name, System.String.Empty));
 						break;
 				}
+				// xml:lang and xml:space stay in scope as a binding made here does, keyed by their
+				// qualified names, for getURI.
+				if (name.namespaceName == EncodingConstants.XML_NAMESPACE_NAME && (name.localName == "lang" || name.localName == "space"))
+				{
+					_nsContext.AddNamespace(EncodingConstants.XML_NAMESPACE_PREFIX + ":" + name.localName, getAttributeText(_attributes.Count - 1));
+				}
 			}
 		}
 		
@@ -517,7 +523,8 @@ namespace Sysalin.FastInfoset{
 			return new System.String(_characters, 0, _charactersLength);
 		}
 		
-		/// <summary> The namespace of the innermost binding of prefix; null when it is unbound.</summary>
+		/// <summary> The namespace of the innermost binding of prefix; null when it is unbound. The
+		/// keys xml:lang and xml:space give the value of the nearest such attribute.</summary>
 		public System.String getURI(System.String prefix)
 		{
 			if (prefix == EncodingConstants.XML_NAMESPACE_PREFIX)

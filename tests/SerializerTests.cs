@@ -162,7 +162,14 @@ namespace Sysalin.FastInfoset.Tests
         class TicksAlgorithm : EncodingAlgorithm
         {
             public object decodeFromBytes(byte[] b, int start, int length) { return new DateTime(BitConverter.ToInt64(b, start)); }
-            public object decodeFromInputStream(Stream s) { return new DateTime(new BinaryReader(s).ReadInt64()); }
+            public object decodeFromInputStream(Stream s)
+            {
+                // Read to its end as .NET callers do: the stream ends with exactly the eight octets.
+                MemoryStream m = new MemoryStream();
+                s.CopyTo(m);
+                Assert.Equal(8, m.Length);
+                return decodeFromBytes(m.ToArray(), 0, 8);
+            }
             public void encodeToOutputStream(object data, Stream s) { s.Write(BitConverter.GetBytes(((DateTime)data).Ticks), 0, 8); }
             public object convertFromCharacters(char[] ch, int start, int length) { return DateTime.Parse(new string(ch, start, length)); }
             public void convertToCharacters(object data, StringBuilder s) { s.Append(((DateTime)data).ToString("yyyy-MM-dd")); }

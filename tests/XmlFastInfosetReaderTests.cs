@@ -347,6 +347,17 @@ namespace Sysalin.FastInfoset.Tests
             Assert.IsType<FastInfosetException>(ReadToEnd(Open(document)));
         }
 
+        [Fact]
+        public void XmlLangAndXmlSpaceStayInScopeOfTheirElement()
+        {
+            XmlReader r = Open(Encode("<doc xml:lang=\"fr\" xml:space=\"preserve\"><p>un</p><p xml:lang=\"en\">one</p></doc><!--end-->"));
+            string nodes = "";
+            while (r.Read())
+                nodes += r.NodeType + ":" + r.XmlLang + ":" + r.XmlSpace + " ";
+            Assert.Equal("Element:fr:Preserve Element:fr:Preserve Text:fr:Preserve EndElement:fr:Preserve " +
+                "Element:en:Preserve Text:en:Preserve EndElement:en:Preserve EndElement:fr:Preserve Comment::None ", nodes);
+        }
+
         /// <summary> Reads in pieces of two bytes until a read returns 0.</summary>
         static byte[] ReadAll(Func<byte[], int, int, int> read)
         {
