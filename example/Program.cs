@@ -23,8 +23,9 @@ namespace Sysalin.FastInfoset.Example
             string binaryPath = path + ".finf";
             try
             {
-                // A document type declaration is skipped: the writer has none.
-                using (XmlReader xml = XmlReader.Create(path, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore }))
+                // The internal DTD is parsed so that its entities are expanded; the document type
+                // node is skipped (the writer has none) and, with no resolver, no external DTD is read.
+                using (XmlReader xml = XmlReader.Create(path, new XmlReaderSettings { DtdProcessing = DtdProcessing.Parse }))
                 using (FileStream output = File.Create(binaryPath))
                 {
                     Encode(xml, new StAXDocumentSerializer(output));
