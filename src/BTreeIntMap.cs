@@ -56,6 +56,7 @@ namespace Sysalin.FastInfoset
 				_table[i] = null;
 			}
 			_size = 0;
+			_root = null;
 		}
 		
 		/// <summary> Set a read only map.

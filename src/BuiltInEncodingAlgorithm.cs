@@ -60,9 +60,9 @@ namespace Sysalin.FastInfoset
 			// Concatenates every run of non-whitespace characters, so " 1 2 " becomes "12"; the
 			// separators are dropped rather than used to split.
 			System.Text.StringBuilder s = new System.Text.StringBuilder();
-			int wordStart = 0;
-			int i = 0;
-			for (; i < length; i++)
+			int wordStart = start;
+			int i = start;
+			for (; i < start + length; i++)
 			{
 				if (System.Char.IsWhiteSpace(ch[i]))
 				{

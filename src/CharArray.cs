@@ -39,7 +39,7 @@ namespace Sysalin.FastInfoset
 				ch = new char[_length];
 				start = 0;
 				length_Renamed_Field = _length;
-				System.Buffer.BlockCopy(_ch, _start, ch, 0, _length * 2);
+				System.Buffer.BlockCopy(_ch, _start * 2, ch, 0, _length * 2);
 			}
 			else
 			{
@@ -57,7 +57,7 @@ namespace Sysalin.FastInfoset
 		public void  cloneArray()
 		{
 			char[] c = new char[length_Renamed_Field];
-			System.Buffer.BlockCopy(ch, start, c, 0, length_Renamed_Field * 2);
+			System.Buffer.BlockCopy(ch, start * 2, c, 0, length_Renamed_Field * 2);
 			ch = c;
 			start = 0;
 		}

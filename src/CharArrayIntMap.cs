@@ -161,8 +161,9 @@ namespace Sysalin.FastInfoset
 			if (clone)
 			{
 				char[] chclone = new char[length];
-				// Buffer.BlockCopy counts bytes, and a char is two bytes, hence length * 2.
-				System.Buffer.BlockCopy(ch, start, chclone, 0, length * 2);
+				// Buffer.BlockCopy counts bytes, and a char is two bytes, hence start * 2 and
+				// length * 2.
+				System.Buffer.BlockCopy(ch, start * 2, chclone, 0, length * 2);
 				ch = chclone;
 				start = 0;
 			}

@@ -91,7 +91,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// A null argument leaves state unchanged. Otherwise the base's chars, offsets and lengths
 		/// are placed at the front of newly built arrays, so base entry numbers stay valid here,
-		/// and the entry count restarts at the base size.
+		/// and the entry count and the fill position restart at the end of the base.
 		/// </summary>
 		public void  setReadOnlyArray(ContiguousCharArrayArray readOnlyArray, bool clear)
 		{
@@ -109,6 +109,7 @@ namespace Sysalin.FastInfoset
                 _offset = getCompleteOffsetArray();
                 _length = getCompleteLengthArray();
                 _size = _readOnlyArraySize;
+                _arrayIndex = _readOnlyArrayIndex;
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace Sysalin.FastInfoset
 					_bufferSizeSystemDefault = size;
 				}
 			}
-			catch (System.FormatException)
+			catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
 			{
 			}
 		}
@@ -133,7 +133,7 @@ namespace Sysalin.FastInfoset
 		
 		public void  setBufferSize(int bufferSize)
 		{
-			if (_bufferSize > _octetBuffer.Length)
+			if (bufferSize > _octetBuffer.Length)
 			{
 				_bufferSize = bufferSize;
 			}
@@ -494,14 +494,15 @@ namespace Sysalin.FastInfoset
 		
 		public int decodeNumberOfItemsOfSequence()
 		{
+			// The count is written less one: 1 to 128 in seven bits, more in twenty bits less 129.
 			int b = read();
 			if (b < 0x80)
 			{
-				return b;
+				return b + 1;
 			}
 			else
 			{
-				return (b & 0x0F) << 16 | (read() << 8) | read();
+				return ((b & 0x0F) << 16 | (read() << 8) | read()) + 129;
 			}
 		}
 		
@@ -1671,12 +1672,12 @@ namespace Sysalin.FastInfoset
 			if (i > count)
 				i = count;
 			
-			Array.Copy(_octetBuffer, _octetBufferStart, data, 0, i);
+			Array.Copy(_octetBuffer, _octetBufferStart, data, index, i);
 			
 			if (i < count)
 			{
 				int l = count - i;
-				int length = _s.Read(data, i, l);
+				int length = _s.ReadAtLeast(new System.Span<byte>(data, index + i, l), l, false);
 				if (length < l)
 				{
 					_octetBufferEnd = - 1;
@@ -1896,7 +1897,7 @@ namespace Sysalin.FastInfoset
 		{
 			// Read
 			byte[] b = new byte[4];
-			SupportClass.ReadInput(s, b, 0, b.Length);
+			s.ReadAtLeast(b, b.Length, false);
 			if (b[0] != EncodingConstants.BINARY_HEADER[0] || b[1] != EncodingConstants.BINARY_HEADER[1] || b[2] != EncodingConstants.BINARY_HEADER[2] || b[3] != EncodingConstants.BINARY_HEADER[3])
 			{
 				return false;

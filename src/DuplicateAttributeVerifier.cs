@@ -63,9 +63,9 @@ namespace Sysalin.FastInfoset
 
 		public void checkForDuplicateAttribute(int hash, int valueTemp)
 		{
-			if (_poolCurrent == null)
+			if (_poolCurrent == null || _map == null)
 			{
-				// No more entries, add some...
+				// No table yet (a reset or Clear may come first), or no more entries: add some...
 				increasePool(16);
 			}
             var currentEntry = _poolCurrent;

@@ -1,8 +1,8 @@
 /*
  * Maps strings to indexes like its base class but starts with one key already holding index 0, so
- * indexes assigned later start at 1. Clear keeps that key in place with size 1. When such a map is
- * attached as another map's read-only base, the base's own fixed key is removed first, so lookups
- * through the base no longer find it.
+ * indexes assigned later start at 1. Clear keeps that key in place with size 1, or empties the map
+ * once the key is removed. When such a map is attached as another map's read-only base, the base's
+ * own fixed key is removed first, so lookups through the base no longer find it.
  */
 namespace Sysalin.FastInfoset
 {
@@ -53,6 +53,10 @@ namespace Sysalin.FastInfoset
 				_table[index] = _fixedEntry;
 				_fixedEntry._next = null;
 				_size = 1;
+			}
+			else
+			{
+				_size = 0;
 			}
 		}
 

@@ -3,8 +3,9 @@
  * hands out sequential indexes. The table is indexed directly by the integer key rather than by a
  * hash, and it grows to twice the key when a key falls beyond its end. The counter _index starts
  * from the read-only map's counter, so indexes from getNextIndex continue after those already used
- * there; Clear resets it the same way. obtainEntry works on this table alone, while getEntry looks
- * in the read-only map first.
+ * there; Clear resets it the same way. An entry made here for a local name that the read-only map
+ * holds starts with a copy of that map's names, so they are found with their indexes, while names
+ * added here stay out of the read-only map.
  */
 namespace Sysalin.FastInfoset
 {
@@ -213,6 +214,12 @@ namespace Sysalin.FastInfoset
 
 			// The key doubles as the hash, and any entry already in this slot is replaced.
 			Entry e = new Entry(key, key, null);
+			Entry r = (_readOnlyMap == null) ? null : _readOnlyMap.getEntry(key);
+			if (r != null)
+			{
+				e._value = (QualifiedName[]) r._value.Clone();
+				e._valueIndex = r._valueIndex;
+			}
 			_table[key] = e;
 			return e;
 		}

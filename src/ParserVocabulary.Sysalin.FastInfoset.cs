@@ -60,7 +60,7 @@ namespace Sysalin.FastInfoset
 
         /// <summary>
         /// Missing property: int.MaxValue; a number below 10 is raised to 10, e.g. "4" gives 10 and
-        /// "500" gives 500; only FormatException falls back to int.MaxValue.
+        /// "500" gives 500; a value that is no int, or too large for one, gives int.MaxValue.
         /// </summary>
         private static int getIntegerValueFromProperty(string property)
         {
@@ -74,7 +74,7 @@ namespace Sysalin.FastInfoset
             {
                 return Math.Max(int.Parse(val), 10);
             }
-            catch (FormatException)
+            catch (Exception e) when (e is FormatException || e is OverflowException)
             {
                 return int.MaxValue;
             }

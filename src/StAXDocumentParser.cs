@@ -670,7 +670,8 @@ namespace Sysalin.FastInfoset{
 			_ea = ea;
 			_readingOffset = offset;
 			_algorithmData = algorithmData;
-			_algorithmDataLength = length;
+			// Kept as the end of the data in the array, as the index-based overloads take it.
+			_algorithmDataLength = offset + length;
 		}
 
 		public T Read()
@@ -697,7 +698,7 @@ namespace Sysalin.FastInfoset{
 			if (_readingOffset < _algorithmDataLength)
 			{
 				// This overload passes the offset by value, leaving _readingOffset where it is.
-				return (T[])_ea.decodeFromBytes(_algorithmData, _readingOffset, _algorithmDataLength);
+				return (T[])_ea.decodeFromBytes(_algorithmData, _readingOffset, _algorithmDataLength - _readingOffset);
 			}
 			return null;
 		}
@@ -742,7 +743,8 @@ namespace Sysalin.FastInfoset{
 			_ea = ea;
 			_readingOffset = offset;
 			_text = text;
-			_textLength = length;
+			// Kept as the end of the text in the array, as the index-based overloads take it.
+			_textLength = offset + length;
 		}
 
 		public T Read()
@@ -764,16 +766,16 @@ namespace Sysalin.FastInfoset{
 		{
 			if (_readingOffset < _textLength)
 			{
-				return (T[])_ea.convertFromCharacters(_text, _readingOffset, _textLength);
+				return (T[])_ea.convertFromCharacters(_text, _readingOffset, _textLength - _readingOffset);
 			}
 			return null;
 		}
 
 		public string ReadAsString()
 		{
-			// Returns the undecoded text from the reading offset and then marks all of it as
-			// consumed.
-			string s = new string(_text, _readingOffset, _textLength);
+			// Returns the undecoded text from the reading offset to its end and then marks all of
+			// it as consumed.
+			string s = new string(_text, _readingOffset, _textLength - _readingOffset);
 			_readingOffset = _textLength;
 			
 			return s;

@@ -167,8 +167,12 @@ namespace Sysalin.FastInfoset
         {
             try
             {
-                // Writes only the document termination; the stream is neither flushed nor closed
-                // here.
+                // Ends a pending start tag and every element still open, then writes the document
+                // termination, which flushes the output; the stream stays open.
+                if (_inStartElement)
+                    encodeTerminationAndCurrentElement(false);
+                while (_stackCount >= 0)
+                    writeEndElement();
                 encodeDocumentTermination();
             }
             catch (System.IO.IOException e)
@@ -460,19 +464,17 @@ namespace Sysalin.FastInfoset
             if (prefix == null ||
                 prefix.Length == 0 || prefix.Equals("xmlns"))
             {
-                // If already bound to the same prefix, ignore the request
-                if (getPrefix(namespaceURI) == System.String.Empty)
+                // If already declared on this start tag, ignore the request
+                if (isDeclared(System.String.Empty, namespaceURI))
                     return;
 
                 writeDefaultNamespace(namespaceURI);
                 return;
             }
 
-            // Has it already been declared?
-            System.String p = getPrefix(namespaceURI);
-            // LookupPrefix returns the newest binding of the URI, so only a redeclaration that
-            // matches the nearest binding is dropped.
-            if (p != null && p.Equals(prefix))
+            // Has it already been declared on this start tag? A binding made by setPrefix, or one
+            // declared by an outer element, is no declaration here.
+            if (isDeclared(prefix, namespaceURI))
                 return;
 
             // Not allowed outside start and end element tags or in doc type
@@ -494,6 +496,18 @@ namespace Sysalin.FastInfoset
 
             // Always save at least a prefix environment
             setPrefix(prefix, namespaceURI);
+        }
+
+
+        /// <summary> True when the pending start tag already declares the prefix as the URI.</summary>
+        private bool isDeclared(System.String prefix, System.String namespaceURI)
+        {
+            for (int i = 0; i < _namespacesArrayIndex; i += 2)
+            {
+                if (_namespacesArray[i] == prefix && _namespacesArray[i + 1] == namespaceURI)
+                    return true;
+            }
+            return false;
         }
 
 

@@ -86,7 +86,7 @@ namespace Sysalin.FastInfoset
 			for (int i = 0;i <= end; i = i + 2)
 			{
 				s.Append(toUUIDString(da[i],da[i+1]));
-				if (i != end)
+				if (i + 1 != end)
 					s.Append(' ');
 			}
 		}

@@ -144,12 +144,14 @@ namespace Sysalin.FastInfoset
             }
 
             // FileMode.Open makes a missing file throw here, before any reader exists. On success
-            // the reader owns the stream, and its Close closes it only when settings.CloseInput is
-            // true.
+            // the reader owns the stream, which it opened itself, and its Close closes it whatever
+            // settings.CloseInput says.
             FileStream fs = new FileStream(inputFileName, FileMode.Open);
 
             try
             {
+                settings = settings.Clone();
+                settings.CloseInput = true;
                 return XmlFastInfosetReader.Create(fs, settings);
             }
             catch
@@ -172,13 +174,12 @@ namespace Sysalin.FastInfoset
                 throw new ArgumentNullException("inputFileName");
             }
 
-            // The stream is handed to Create(Stream), which builds the reader with closeInput
-            // false.
+            // The reader is built with closeInput true, so its Close closes the file it opened.
             FileStream fs = new FileStream(inputFileName, FileMode.Open);
 
             try
             {
-                return XmlFastInfosetReader.Create(fs);
+                return new XmlFastInfosetReader(fs, true);
             }
             catch
             {

@@ -69,6 +69,7 @@ namespace Sysalin.FastInfoset.Tests
 
             StringBuilder sb = new StringBuilder();
             a.convertToCharacters(data, sb);
+            Assert.Equal(sb.ToString().Trim(), sb.ToString());
             char[] text = sb.ToString().ToCharArray();
             Assert.Equal(data, a.convertFromCharacters(text, 0, text.Length));
         }
@@ -165,6 +166,7 @@ namespace Sysalin.FastInfoset.Tests
             char[] ch = text.ToCharArray();
             object bytes = a.convertFromCharacters(ch, 0, ch.Length);
             Assert.Equal(index == 0 ? Hex("0A1BFF00") : new byte[] { 1, 2, 3, 4 }, bytes);
+            Assert.Equal(bytes, a.convertFromCharacters(("#" + text + "#").ToCharArray(), 1, ch.Length));
             StringBuilder sb = new StringBuilder();
             a.convertToCharacters(bytes, sb);
             Assert.Equal(written, sb.ToString());
@@ -250,6 +252,19 @@ namespace Sysalin.FastInfoset.Tests
             IContentReader<byte> reader = factory.ReadBase64();
             Assert.IsType<BuiltInAlgorithmTextReader<byte>>(reader);
             Assert.Equal(data, ReadAll(reader, count));
+
+            // Readers over a window that starts past its own length: a piece, then the rest whole
+            // and as text.
+            byte[] octets = new byte[12 + data.Length];
+            data.CopyTo(octets, 12);
+            ((BuiltInAlgorithmContentReader<byte>)content).Init(BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm, octets, 12, data.Length);
+            ((BuiltInAlgorithmTextReader<byte>)reader).Init(BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm, ("####################" + Convert.ToBase64String(data) + "#").ToCharArray(), 20, 16);
+            foreach (IContentReader<byte> window in new[] { content, reader })
+            {
+                Assert.Equal(3, window.ReadArray(new byte[3], 0, 3));
+                Assert.Equal(data[3..], window.ReadArray());
+                Assert.Equal(Convert.ToBase64String(data[3..]), window.ReadAsString());
+            }
         }
 
         private static byte[] ReadAll(IContentReader<byte> reader, int count)

@@ -53,12 +53,22 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal("q", w.getPrefix("urn:x"));
             w.writeStartElement("urn:x", "f");
             w.writeCharacters("<abc>".ToCharArray(), 1, 3);
+            w.writeCharacters("<abc>".ToCharArray(), 1, 3);
             w.writeEndElement();
-            w.writeEndElement();
+            // Bindings made by setPrefix are declared when asked; the document's end ends what is
+            // still open.
+            w.setPrefix("s", "urn:s");
+            w.setDefaultNamespace("urn:t");
+            w.writeStartElement("s", "g", "urn:s");
+            w.writeNamespace("s", "urn:s");
+            w.writeNamespace("", "urn:t");
+            w.writeEmptyElement("urn:t", "h");
             w.writeEndDocument();
             Assert.Throws<SystemException>(() => w.writeAttribute("a", "1".ToCharArray()));
 
-            Assert.Equal("<r xmlns=\"urn:d\" xmlns:p=\"urn:x\" xmlns:q=\"urn:x\"><a><p:e p:at=\"1\"></p:e></a><q:f>abc</q:f></r>", Load(ms.ToArray()));
+            Assert.Equal(1, Count(ms.ToArray(), "abc"));
+            Assert.Equal("<r xmlns=\"urn:d\" xmlns:p=\"urn:x\" xmlns:q=\"urn:x\"><a><p:e p:at=\"1\"></p:e></a><q:f>abcabc</q:f>" +
+                "<s:g xmlns:s=\"urn:s\" xmlns=\"urn:t\"><h></h></s:g></r>", Load(ms.ToArray()));
         }
         [Fact]
         public void SizeLimitsKeepLongStringsOutOfTheTables()
@@ -155,6 +165,24 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal("urn:p", parser._qualifiedName.namespaceName);
             Assert.Equal("one", parser.getAttributeText("urn:p", "a"));
             Assert.Equal(XMLStreamConstants.CHARACTERS, parser.next());
+            Assert.Equal("one", parser.getText());
+            Assert.Equal(1, parser._v.elementName.getSize());
+
+            // A chunk the document adds goes after the referenced ones and leaves them as they are.
+            MemoryStream ms = new MemoryStream();
+            w.setOutputStream(ms);
+            w.writeStartDocument();
+            w.writeStartElement("r");
+            w.writeCharacters("two");
+            w.writeCharacters("one");
+            w.writeEndElement();
+            w.writeEndDocument();
+            parser = new StAXDocumentParser(new MemoryStream(ms.ToArray()), new NameTable());
+            parser.setExternalVocabularies(new Hashtable { { "urn:v", parsed } });
+            parser.next();
+            parser.next();
+            Assert.Equal("two", parser.getText());
+            parser.next();
             Assert.Equal("one", parser.getText());
             // Without the registration: XmlFastInfosetReaderTests.UnregisteredExternalVocabularyFails.
         }

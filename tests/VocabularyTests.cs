@@ -24,6 +24,16 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal(-1, map.obtainIndex("q"));
             Assert.Equal(2, map.Get("q"));
             Assert.Equal(3, map.size());
+
+            // The base, its fixed key gone, and a tree map are empty after Clear.
+            baseMap.Clear();
+            Assert.Equal(0, baseMap.size());
+            Assert.Equal(-1, baseMap.obtainIndex("q"));
+            Assert.Equal(0, baseMap.Get("q"));
+            HStringIntMap tree = new HStringIntMap(4);
+            tree.obtainIndex("a");
+            tree.Clear();
+            Assert.Equal(-1, tree.obtainIndex("a"));
         }
 
         [Fact]
@@ -46,6 +56,13 @@ namespace Sysalin.FastInfoset.Tests
             array.Add(b);
             Assert.Throws<ValueArrayResourceException>(() => array.Add(a));
             Assert.Equal(2, baseArray.getSize());
+
+            // Copies of a window that starts inside its array.
+            CharArray window = new CharArray("xab".ToCharArray(), 1, 2, true);
+            Assert.Equal("ab", window.ToString());
+            window = new CharArray("xab".ToCharArray(), 1, 2, false);
+            window.cloneArray();
+            Assert.Equal("ab", window.ToString());
         }
 
         [Theory]

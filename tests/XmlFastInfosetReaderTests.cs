@@ -263,6 +263,43 @@ namespace Sysalin.FastInfoset.Tests
             w.writeEndElement();
             w.writeEndDocument();
             Assert.IsType<FastInfosetException>(ReadToEnd(Open(ms.ToArray())));
+
+            // A verifier reset before its first check, as an empty attribute list does.
+            DuplicateAttributeVerifier verifier = new DuplicateAttributeVerifier();
+            verifier.reset();
+            verifier.checkForDuplicateAttribute(1, 7);
+            Assert.Throws<FastInfosetException>(() => verifier.checkForDuplicateAttribute(1, 7));
+        }
+
+        [Fact]
+        public void ReadsAnInitialVocabulary()
+        {
+            // Another writer's document: two local names (their count written less one), then an
+            // element whose literal name takes the second of them.
+            byte[] document = { 0xE0, 0, 0, 1, 0x20, 0x00, 0x80, 0x01, 0x00, (byte)'a', 0x00, (byte)'b', 0x3C, 0x81, 0xFF };
+            XmlReader r = Open(document);
+            Assert.True(r.Read());
+            Assert.Equal("b", r.Name);
+            // In the long form the count is written less 129.
+            Decoder d = new Decoder(new NameTable());
+            d.setInputStream(new MemoryStream(new byte[] { 0x80, 0, 0 }));
+            Assert.Equal(129, d.decodeNumberOfItemsOfSequence());
+        }
+
+        [Fact]
+        public void ClosingTheReaderOfAFileClosesTheFile()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, Encode("<r/>"));
+            foreach (Func<XmlReader> create in new Func<XmlReader>[] { () => XmlFastInfosetReader.Create(path), () => XmlFastInfosetReader.Create(path, new XmlReaderSettings()) })
+            {
+                XmlReader r = create();
+                while (r.Read()) { }
+                r.Close();
+                // Only a file no longer open can be opened unshared.
+                new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+            File.Delete(path);
         }
 
         [Fact]
