@@ -204,7 +204,17 @@ namespace Sysalin.FastInfoset
 			
 			if (_vIsInternal)
 			{
-				_v.Clear();
+				// A vocabulary that an external one was attached to is replaced, so that the next
+				// document does not read that one's tables.
+				if (_v.HasExternalVocabulary())
+				{
+					setVocabulary(new ParserVocabulary());
+					_vIsInternal = true;
+				}
+				else
+				{
+					_v.Clear();
+				}
 			}
 		}
 		

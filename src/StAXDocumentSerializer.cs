@@ -195,8 +195,9 @@ namespace Sysalin.FastInfoset
         {
             try
             {
-                // _s is the stream inherited from Encoder; an IOException from Flush becomes an
-                // XmlException.
+                // The encoder's buffer is written to _s, the stream inherited from Encoder, and that
+                // is flushed; an IOException from either becomes an XmlException.
+                _flush();
                 _s.Flush();
             }
             catch (System.IO.IOException e)
@@ -597,6 +598,10 @@ namespace Sysalin.FastInfoset
                 // The text is copied out of the string before any flushing, then encoded as a
                 // CDATA section through the built-in algorithm path.
                 char[] ch = data.ToCharArray();
+                // As in writeCharacters, an empty section writes nothing: the format has no empty
+                // chunk.
+                if (ch.Length == 0)
+                    return;
 
                 encodeTerminationAndCurrentElement(true);
 
@@ -684,7 +689,9 @@ namespace Sysalin.FastInfoset
         public System.String getPrefix(System.String uri)
         {
             // Delegates to the scope manager, which searches from the newest binding, so an inner
-            // rebinding hides outer ones.
+            // rebinding hides outer ones. The XML namespace is always bound to xml.
+            if (uri == EncodingConstants.XML_NAMESPACE_NAME)
+                return EncodingConstants.XML_NAMESPACE_PREFIX;
             return GetPrefix(uri);
         }
 

@@ -521,9 +521,7 @@ namespace Sysalin.FastInfoset
 
         public override string this[string name]
         {
-            // Passes null as the namespace, whereas GetAttribute(string) passes String.Empty. The
-            // parser decides how each one matches.
-            get { return _internalParser.getAttributeText(null, name); }
+            get { return GetAttribute(name); }
         }
 
         public override string Value
@@ -645,7 +643,15 @@ namespace Sysalin.FastInfoset
 
         public override string GetAttribute(string name)
         {
-            return _internalParser.getAttributeText(String.Empty, name);
+            // Matches the qualified name, as MoveToAttribute(string) does.
+            for (int i = 0; i < AttributeCount; ++i)
+            {
+                if (_internalParser.getAttributeName(i) == name)
+                {
+                    return _internalParser.getAttributeText(i);
+                }
+            }
+            return null;
         }
 
         public override string GetAttribute(string name, string namespaceURI)
@@ -693,7 +699,8 @@ namespace Sysalin.FastInfoset
                 _depthIncrement = 0;
                 // RefreshReaderState rebuilds node type, name and caches from the parser's current
                 // event, which is still the element, because attribute moves never advanced the
-                // parser.
+                // parser. The reader is no longer on an attribute.
+                _currentAttributeIndex = -1;
                 RefreshReaderState();
             }
             else
@@ -755,8 +762,9 @@ namespace Sysalin.FastInfoset
                 // node type.
                 return false;
             }
-            // Drops the attribute's extra depth level before the refresh.
+            // Drops the attribute's extra depth level and the attribute index before the refresh.
             _depthIncrement = 0;
+            _currentAttributeIndex = -1;
             RefreshReaderState();
             return true;
         }
@@ -1755,6 +1763,7 @@ namespace Sysalin.FastInfoset
                 }
             }
             int len = ReadContentAsBase64(buffer, index, count);
+            // An element with no content ends here: its end tag is consumed as above.
             return len;
         }
 
@@ -1771,6 +1780,14 @@ namespace Sysalin.FastInfoset
                 }
             }
             int len = ReadContentAsBinHex(buffer, index, count);
+            if (len == 0 && NodeType == XmlNodeType.EndElement)
+            {
+                Read();
+            }
+            if (len == 0 && NodeType == XmlNodeType.EndElement)
+            {
+                Read();
+            }
             return len;
         }
 

@@ -52,8 +52,12 @@ namespace Sysalin.FastInfoset.Tests
             w.writeEndElement();
             Assert.Equal("q", w.getPrefix("urn:x"));
             w.writeStartElement("urn:x", "f");
+            w.writeAttribute(EncodingConstants.XML_NAMESPACE_NAME, "lang", "en".ToCharArray());
+            w.writeCData("");
             w.writeCharacters("<abc>".ToCharArray(), 1, 3);
             w.writeCharacters("<abc>".ToCharArray(), 1, 3);
+            w.flush();
+            Assert.Equal(1, Count(ms.ToArray(), "abc"));
             w.writeEndElement();
             // Bindings made by setPrefix are declared when asked; the document's end ends what is
             // still open.
@@ -66,8 +70,7 @@ namespace Sysalin.FastInfoset.Tests
             w.writeEndDocument();
             Assert.Throws<SystemException>(() => w.writeAttribute("a", "1".ToCharArray()));
 
-            Assert.Equal(1, Count(ms.ToArray(), "abc"));
-            Assert.Equal("<r xmlns=\"urn:d\" xmlns:p=\"urn:x\" xmlns:q=\"urn:x\"><a><p:e p:at=\"1\"></p:e></a><q:f>abcabc</q:f>" +
+            Assert.Equal("<r xmlns=\"urn:d\" xmlns:p=\"urn:x\" xmlns:q=\"urn:x\"><a><p:e p:at=\"1\"></p:e></a><q:f xml:lang=\"en\">abcabc</q:f>" +
                 "<s:g xmlns:s=\"urn:s\" xmlns=\"urn:t\"><h></h></s:g></r>", Load(ms.ToArray()));
         }
         [Fact]
@@ -184,6 +187,20 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal("two", parser.getText());
             parser.next();
             Assert.Equal("one", parser.getText());
+
+            // Read next by the same parser, a plain document has none of the referenced tables.
+            w = new StAXDocumentSerializer(ms = new MemoryStream());
+            w.writeStartDocument();
+            w.writeStartElement("r");
+            w.writeCharacters("two");
+            w.writeCharacters("two");
+            w.writeEndElement();
+            w.writeEndDocument();
+            parser.setInputStream(new MemoryStream(ms.ToArray()));
+            parser.next();
+            parser.next();
+            parser.next();
+            Assert.Equal("two", parser.getText());
             // Without the registration: XmlFastInfosetReaderTests.UnregisteredExternalVocabularyFails.
         }
         /// <summary> A caller's algorithm: a DateTime as its ticks in eight octets.</summary>

@@ -95,12 +95,17 @@ namespace Sysalin.FastInfoset.Tests
                     Assert.Equal(Describe(expected), Describe(actual));
                     Assert.Equal(expected.Value, actual.GetAttribute(i));
                     Assert.Equal(expected.GetAttribute(expected.LocalName, expected.NamespaceURI), actual.GetAttribute(actual.LocalName, actual.NamespaceURI));
+                    Assert.Equal(expected[expected.Name], actual[expected.Name]);
+                    Assert.Equal(expected[expected.LocalName], actual[expected.LocalName]);
                     Assert.True(actual.MoveToAttribute(expected.Name));
                     Assert.Equal(Describe(expected), Describe(actual));
                 }
                 expected.MoveToElement();
                 actual.MoveToElement();
                 Assert.Equal(Describe(expected), Describe(actual));
+                Assert.Equal(expected.MoveToNextAttribute(), actual.MoveToNextAttribute());
+                expected.MoveToElement();
+                actual.MoveToElement();
                 // The binary form has no empty-element tag: an end tag follows.
                 if (expected.IsEmptyElement)
                     Assert.True(actual.Read() && actual.NodeType == XmlNodeType.EndElement && actual.Name == expected.Name);
@@ -238,6 +243,13 @@ namespace Sysalin.FastInfoset.Tests
             Assert.Equal(Octets, ReadAll((b, i, n) => r.ReadElementContentAsBinHex(b, i, n)));
             Assert.Equal(XmlNodeType.EndElement, r.NodeType);
             Assert.Equal("root", r.Name);
+
+            // Elements with no content: each read gives 0 and moves past the element.
+            r = Open(Encode("<r><a></a><b></b><n/></r>"));
+            Next(r, "a");
+            Assert.Equal(0, r.ReadElementContentAsBase64(new byte[4], 0, 4));
+            Assert.Equal(0, r.ReadElementContentAsBinHex(new byte[4], 0, 4));
+            Assert.Equal("n", r.Name);
         }
 
         static Exception ReadToEnd(XmlFastInfosetReader r)
