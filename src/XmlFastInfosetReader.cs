@@ -1764,6 +1764,10 @@ namespace Sysalin.FastInfoset
             }
             int len = ReadContentAsBase64(buffer, index, count);
             // An element with no content ends here: its end tag is consumed as above.
+            if (len == 0 && NodeType == XmlNodeType.EndElement)
+            {
+                Read();
+            }
             return len;
         }
 
@@ -1780,10 +1784,6 @@ namespace Sysalin.FastInfoset
                 }
             }
             int len = ReadContentAsBinHex(buffer, index, count);
-            if (len == 0 && NodeType == XmlNodeType.EndElement)
-            {
-                Read();
-            }
             if (len == 0 && NodeType == XmlNodeType.EndElement)
             {
                 Read();
