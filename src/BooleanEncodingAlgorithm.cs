@@ -87,7 +87,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport booleanList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, booleanList, this));
+			matchWhiteSpaceDelimnatedWords(s, new BooleanWordListener(s, start, booleanList, this));
 			
 			return generateArrayFromList(booleanList);
 		}
@@ -96,9 +96,9 @@ namespace Sysalin.FastInfoset
 		/// Receives word boundaries as positions within cb and appends each parsed boolean to the
 		/// shared list.
 		/// </summary>
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class BooleanWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport booleanList, BooleanEncodingAlgorithm enclosingInstance)
+			public BooleanWordListener(System.String cb, int start, SupportClass.ListCollectionSupport booleanList, BooleanEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, booleanList, enclosingInstance);
 			}
@@ -113,7 +113,7 @@ namespace Sysalin.FastInfoset
 			private int start;
 			private SupportClass.ListCollectionSupport booleanList;
 			private BooleanEncodingAlgorithm enclosingInstance;
-			public BooleanEncodingAlgorithm Enclosing_Instance
+			public BooleanEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{

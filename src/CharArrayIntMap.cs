@@ -216,11 +216,11 @@ namespace Sysalin.FastInfoset
 		/// the specified bucket.  It is the responsibility of this 
 		/// method to resize the table if appropriate.
 		/// </summary>
-		private void  addEntry(char[] ch, int start, int length, int hash, int valueTemp, int bucketIndex)
+		private void  addEntry(char[] ch, int start, int length, int hash, int value, int bucketIndex)
 		{
 			Entry e = _table[bucketIndex];
 			// The new entry becomes the head of the bucket chain.
-			_table[bucketIndex] = new Entry(ch, start, length, hash, valueTemp, e);
+			_table[bucketIndex] = new Entry(ch, start, length, hash, value, e);
 			// The comparison uses the count from before the increment; e.g. with a threshold of
 			// 24, adding the entry that makes the count 25 doubles the table.
 			if (_size++ >= _threshold)
@@ -314,13 +314,13 @@ namespace Sysalin.FastInfoset
 			/// </param>
 			/// <param name="length">The length of the key
 			/// </param>
-			/// <param name="valueTemp">The value to which the key is mapped
+			/// <param name="value">The value to which the key is mapped
 			/// </param>
 			/// <param name="next">The entry in the hash bucket chain.
 			/// </param>
 			/// <param name="hash">The hash value of the key
 			/// </param>
-			public Entry(char[] ch, int start, int length, int hash, int valueTemp, Entry next):base(hash, valueTemp)
+			public Entry(char[] ch, int start, int length, int hash, int value, Entry next):base(hash, value)
 			{
 				_ch = ch;
 				_start = start;

@@ -531,7 +531,7 @@ namespace Sysalin.FastInfoset
 			while ((b & 0xFC) == 0xC0)
 			{
 				// Decode name
-				System.String name_Renamed = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
+				System.String name = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
 				
 				// Decode system identifier
 				System.String systemIdentifier = (b & 0x02) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
@@ -540,7 +540,7 @@ namespace Sysalin.FastInfoset
 				System.String publicIdentifier = (b & 0x01) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
 				
 				// Create and add notation
-				Notation notation = new Notation(name_Renamed, systemIdentifier, publicIdentifier);
+				Notation notation = new Notation(name, systemIdentifier, publicIdentifier);
 				_notations.Add(notation);
 				
 				// read next byte
@@ -569,7 +569,7 @@ namespace Sysalin.FastInfoset
 			while ((b & 0xFE) == 0xD0)
 			{
 				// Decode name
-				System.String name_Renamed = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
+				System.String name = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
 				
 				// Decode system identifier
 				System.String systemIdentifier = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI);
@@ -581,7 +581,7 @@ namespace Sysalin.FastInfoset
 				System.String notationName = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
 				
 				// Create and add unparsed entity
-				UnparsedEntity ue = new UnparsedEntity(name_Renamed, systemIdentifier, publicIdentifier, notationName);
+				UnparsedEntity ue = new UnparsedEntity(name, systemIdentifier, publicIdentifier, notationName);
 				_unparsedEntities.Add(ue);
 				
 				// read next byte
@@ -781,8 +781,8 @@ namespace Sysalin.FastInfoset
 				case 5: 
 					// Strings
 					_addToTable = (b & 0x40) > 0;
-					int length2 = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length2 + 0x109;
+					int utf16Length = (read() << 24) | (read() << 16) | (read() << 8) | read();
+					_octetBufferLength = utf16Length + 0x109;
 					decodeUtf16StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -952,26 +952,26 @@ namespace Sysalin.FastInfoset
 				case 0: 
 					_octetBufferLength = (b) + 1;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_0 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_identifier = table.Add(string_0) - 1;
-					return string_0;
+					System.String smallLiteral = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_identifier = table.Add(smallLiteral) - 1;
+					return smallLiteral;
 				
 				
 				case 1: 
 					_octetBufferLength = read() + 0x41;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_1 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_identifier = table.Add(string_1) - 1;
-					return string_1;
+					System.String mediumLiteral = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_identifier = table.Add(mediumLiteral) - 1;
+					return mediumLiteral;
 				
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
 					_octetBufferLength = length + 0x141;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_2 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_identifier = table.Add(string_2) - 1;
-					return string_2;
+					System.String largeLiteral = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_identifier = table.Add(largeLiteral) - 1;
+					return largeLiteral;
 				
 				
 				case 3: 
@@ -1018,9 +1018,9 @@ namespace Sysalin.FastInfoset
 						throw new FastInfosetException(CommonResourceBundle.GetString("message_prefixIllegal"));
 					}
 					
-					System.String string_0 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_prefixIndex = _v.prefix.Add(string_0);
-					return string_0;
+					System.String xmlLengthPrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_prefixIndex = _v.prefix.Add(xmlLengthPrefix);
+					return xmlLengthPrefix;
 				
 				
 				case 7: 
@@ -1032,9 +1032,9 @@ namespace Sysalin.FastInfoset
 						throw new FastInfosetException(CommonResourceBundle.GetString("message_xmlns"));
 					}
 					
-					System.String string_1 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_prefixIndex = _v.prefix.Add(string_1);
-					return string_1;
+					System.String xmlnsLengthPrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_prefixIndex = _v.prefix.Add(xmlnsLengthPrefix);
+					return xmlnsLengthPrefix;
 				
 				
 				case 0: 
@@ -1042,26 +1042,26 @@ namespace Sysalin.FastInfoset
 				case 9: 
 					_octetBufferLength = (b) + 1;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_2 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_prefixIndex = _v.prefix.Add(string_2);
-					return string_2;
+					System.String smallPrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_prefixIndex = _v.prefix.Add(smallPrefix);
+					return smallPrefix;
 				
 				
 				case 1: 
 					_octetBufferLength = read() + 0x41;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_3 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_prefixIndex = _v.prefix.Add(string_3);
-					return string_3;
+					System.String mediumPrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_prefixIndex = _v.prefix.Add(mediumPrefix);
+					return mediumPrefix;
 				
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
 					_octetBufferLength = length + 0x141;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_4 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_prefixIndex = _v.prefix.Add(string_4);
-					return string_4;
+					System.String largePrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_prefixIndex = _v.prefix.Add(largePrefix);
+					return largePrefix;
 				
 				
 				case 10: 
@@ -1171,9 +1171,9 @@ namespace Sysalin.FastInfoset
 				case 7:
 					_octetBufferLength = (b) + 1;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_0 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_namespaceNameIndex = _v.namespaceName.Add(string_0);
-					return string_0;
+					System.String smallNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_namespaceNameIndex = _v.namespaceName.Add(smallNamespaceName);
+					return smallNamespaceName;
 				
 				
 				case 8:  
@@ -1184,9 +1184,9 @@ namespace Sysalin.FastInfoset
 					{
 						throw new FastInfosetException(CommonResourceBundle.GetString("message_xmlnsConnotBeBoundToPrefix"));
 					}
-					System.String string_1 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_namespaceNameIndex = _v.namespaceName.Add(string_1);
-					return string_1;
+					System.String xmlnsLengthNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_namespaceNameIndex = _v.namespaceName.Add(xmlnsLengthNamespaceName);
+					return xmlnsLengthNamespaceName;
 				
 				
 				case 9:  
@@ -1197,26 +1197,26 @@ namespace Sysalin.FastInfoset
 					{
 						throw new FastInfosetException(CommonResourceBundle.GetString("message_illegalNamespaceName"));
 					}
-					System.String string_2 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_namespaceNameIndex = _v.namespaceName.Add(string_2);
-					return string_2;
+					System.String xmlLengthNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_namespaceNameIndex = _v.namespaceName.Add(xmlLengthNamespaceName);
+					return xmlLengthNamespaceName;
 				
 				
 				case 1:  
 					_octetBufferLength = read() + 0x41;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_3 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_namespaceNameIndex = _v.namespaceName.Add(string_3);
-					return string_3;
+					System.String mediumNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_namespaceNameIndex = _v.namespaceName.Add(mediumNamespaceName);
+					return mediumNamespaceName;
 				
 				
 				case 2:  
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
 					_octetBufferLength = length + 0x141;
 					decodeUtf8StringAsCharBuffer();
-					System.String string_4 = _nameTable.Add(_charBuffer, 0, _charBufferLength);
-					_namespaceNameIndex = _v.namespaceName.Add(string_4);
-					return string_4;
+					System.String largeNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
+					_namespaceNameIndex = _v.namespaceName.Add(largeNamespaceName);
+					return largeNamespaceName;
 				
 				
 				case 10: 
@@ -1923,7 +1923,7 @@ namespace Sysalin.FastInfoset
 				this.enclosingInstance = enclosingInstance;
 			}
 			private Decoder enclosingInstance;
-			public Decoder Enclosing_Instance
+			public Decoder EnclosingInstance
 			{
 				get
 				{
@@ -2001,9 +2001,9 @@ namespace Sysalin.FastInfoset
 			}
 			public override int ReadByte()
 			{
-				if (Enclosing_Instance._octetBufferStart < Enclosing_Instance._octetBufferOffset)
+				if (EnclosingInstance._octetBufferStart < EnclosingInstance._octetBufferOffset)
 				{
-					return Enclosing_Instance._octetBuffer[Enclosing_Instance._octetBufferStart++] & 0xFF;
+					return EnclosingInstance._octetBuffer[EnclosingInstance._octetBufferStart++] & 0xFF;
 				}
 				else
 				{
@@ -2026,20 +2026,20 @@ namespace Sysalin.FastInfoset
 				if (len == 0)
 					return 0;
 				
-				int i = Enclosing_Instance._octetBufferStart + len;
-				if (i < Enclosing_Instance._octetBufferOffset)
+				int i = EnclosingInstance._octetBufferStart + len;
+				if (i < EnclosingInstance._octetBufferOffset)
 				{
 					// Copy bytes from buffer into byte[] b
-					Array.Copy(Enclosing_Instance._octetBuffer, Enclosing_Instance._octetBufferStart, b, off, len);
-					Enclosing_Instance._octetBufferStart = i;
+					Array.Copy(EnclosingInstance._octetBuffer, EnclosingInstance._octetBufferStart, b, off, len);
+					EnclosingInstance._octetBufferStart = i;
 					return len;
 				}
-				else if (Enclosing_Instance._octetBufferStart < Enclosing_Instance._octetBufferOffset)
+				else if (EnclosingInstance._octetBufferStart < EnclosingInstance._octetBufferOffset)
 				{
 					// Copy remaining bytes from buffer into byte[] b
-					int length = Enclosing_Instance._octetBufferOffset - Enclosing_Instance._octetBufferStart;
-					Array.Copy(Enclosing_Instance._octetBuffer, Enclosing_Instance._octetBufferStart, b, off, (length));
-					Enclosing_Instance._octetBufferStart += length;
+					int length = EnclosingInstance._octetBufferOffset - EnclosingInstance._octetBufferStart;
+					Array.Copy(EnclosingInstance._octetBuffer, EnclosingInstance._octetBufferStart, b, off, (length));
+					EnclosingInstance._octetBufferStart += length;
 					return length;
 				}
 				else

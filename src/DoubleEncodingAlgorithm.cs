@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport doubleList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, doubleList, this));
+			matchWhiteSpaceDelimnatedWords(s, new DoubleWordListener(s, start, doubleList, this));
 			
 			return generateArrayFromList(doubleList);
 		}
@@ -74,9 +74,9 @@ namespace Sysalin.FastInfoset
 		/// Receives word boundaries as positions within cb and appends each parsed double to the
 		/// shared list.
 		/// </summary>
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class DoubleWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport doubleList, DoubleEncodingAlgorithm enclosingInstance)
+			public DoubleWordListener(System.String cb, int start, SupportClass.ListCollectionSupport doubleList, DoubleEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, doubleList, enclosingInstance);
 			}
@@ -91,7 +91,7 @@ namespace Sysalin.FastInfoset
 			private int start;
 			private SupportClass.ListCollectionSupport doubleList;
 			private DoubleEncodingAlgorithm enclosingInstance;
-			public DoubleEncodingAlgorithm Enclosing_Instance
+			public DoubleEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{

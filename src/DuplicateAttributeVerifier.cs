@@ -61,7 +61,7 @@ namespace Sysalin.FastInfoset
 		}
 
 
-		public void checkForDuplicateAttribute(int hash, int valueTemp)
+		public void checkForDuplicateAttribute(int hash, int value)
 		{
 			if (_poolCurrent == null || _map == null)
 			{
@@ -80,7 +80,7 @@ namespace Sysalin.FastInfoset
 				currentEntry.hashNext = null;
 				_map[hash] = currentEntry;
 				currentEntry.iteration = _currentIteration;
-				currentEntry.valueTemp = valueTemp;
+				currentEntry.value = value;
 				return;
 			}
 
@@ -88,7 +88,7 @@ namespace Sysalin.FastInfoset
 			var e = hashEntry;
 			do 
 			{
-				if (e.valueTemp == valueTemp)
+				if (e.value == value)
 				{
 					reset();
 					throw new FastInfosetException(CommonResourceBundle.GetString("message_duplicateAttribute"));
@@ -101,14 +101,14 @@ namespace Sysalin.FastInfoset
 			_map[hash] = currentEntry;
 
 			currentEntry.iteration = _currentIteration;
-			currentEntry.valueTemp = valueTemp;
+			currentEntry.value = value;
 		}
 
 
 		internal class Entry
 		{
 			internal int iteration;
-			internal int valueTemp;
+			internal int value;
 			internal Entry hashNext;
 			internal Entry poolNext;
 		}

@@ -1102,8 +1102,8 @@ namespace Sysalin.FastInfoset
 				{
 					// When no algorithm instance available assume data is already encoded
 					// in bytes according to specification
-					byte[] data_bytes = (byte[]) data;
-					encodeAIIOctetAlgorithmData(id, data_bytes, 0, data_bytes.Length);
+					byte[] octets = (byte[]) data;
+					encodeAIIOctetAlgorithmData(id, octets, 0, octets.Length);
 				}
 				else
 				{
@@ -1184,8 +1184,8 @@ namespace Sysalin.FastInfoset
 					{
 						// When no algorithm instance available assume data is already encoded
 						// in bytes according to specification
-						byte[] data_bytes = (byte[]) data;
-						encodeAIIOctetAlgorithmData(id, data_bytes, 0, data_bytes.Length);
+						byte[] octets = (byte[]) data;
+						encodeAIIOctetAlgorithmData(id, octets, 0, octets.Length);
 					}
 					else
 					{
@@ -1367,8 +1367,8 @@ namespace Sysalin.FastInfoset
 				{
 					// When no algorithm instance available assume data is already encoded
 					// in bytes according to specification
-					byte[] data_bytes = (byte[]) data;
-					encodeCIIOctetAlgorithmData(id, data_bytes, 0, data_bytes.Length);
+					byte[] octets = (byte[]) data;
+					encodeCIIOctetAlgorithmData(id, octets, 0, octets.Length);
 				}
 				else
 				{
@@ -1446,8 +1446,8 @@ namespace Sysalin.FastInfoset
 					{
 						// When no algorithm instance available assume data is already encoded
 						// in bytes according to specification
-						byte[] data_bytes = (byte[]) data;
-						encodeCIIOctetAlgorithmData(id, data_bytes, 0, data_bytes.Length);
+						byte[] octets = (byte[]) data;
+						encodeCIIOctetAlgorithmData(id, octets, 0, octets.Length);
 					}
 					else
 					{
@@ -1776,30 +1776,30 @@ namespace Sysalin.FastInfoset
 			// padded with 0xF, so 5 characters need 2 full octets plus 1, a length of 3.
 			// ensureSize is needed because the bytes go straight into _octetBuffer.
 			int octets = length / 2;
-			int octets2 = length % 2;
+			int remainingCharacters = length % 2;
 			
-			encodeNonZeroOctetStringLengthOnSenventhBit(octets + octets2);
-			ensureSize(octets + octets2);
+			encodeNonZeroOctetStringLengthOnSenventhBit(octets + remainingCharacters);
+			ensureSize(octets + remainingCharacters);
 			
 			// Encode 2 characters per octet
-			int d1;
+			int octet;
 			for (int i = 0; i < octets; i++)
 			{
-				d1 = (table[(System.Int32) ch[start++]] << 4) | table[(System.Int32) ch[start++]];
-				// The table gives each character's 4-bit value; a negative entry makes d1 negative
+				octet = (table[(System.Int32) ch[start++]] << 4) | table[(System.Int32) ch[start++]];
+				// The table gives each character's 4-bit value; a negative entry makes octet negative
 				// and throws.
-				if (d1 < 0)
+				if (octet < 0)
 					throw new FastInfosetException(CommonResourceBundle.GetString("message_characterOutofAlphabetRange"));
-                _octetBuffer[_octetBufferIndex++] = (byte)d1;
+                _octetBuffer[_octetBufferIndex++] = (byte)octet;
 			}
 			
 			// Encode the single remaining character
-			if (octets2 == 1)
+			if (remainingCharacters == 1)
 			{
-				d1 = (table[ch[start]] << 4) | 0xF;
-				if (d1 < 0)
+				octet = (table[ch[start]] << 4) | 0xF;
+				if (octet < 0)
 					throw new FastInfosetException(CommonResourceBundle.GetString("message_characterOutofAlphabetRange"));
-                _octetBuffer[_octetBufferIndex++] = (byte)d1;
+                _octetBuffer[_octetBufferIndex++] = (byte)octet;
 			}
 		}
 		
@@ -1827,9 +1827,9 @@ namespace Sysalin.FastInfoset
 			// a length of 3.
 			int charBits = length * bits;
 			int octets = charBits / 8;
-			int octets2 = charBits % 8;
+			int remainingBits = charBits % 8;
 			
-			int octetsTotal = octets + ((octets2 > 0)?1:0);
+			int octetsTotal = octets + ((remainingBits > 0)?1:0);
 			
 			encodeNonZeroOctetStringLengthOnSenventhBit(octetsTotal);
 			// resetBits runs after the length is written, clearing _b, which still held the id
@@ -1855,12 +1855,12 @@ namespace Sysalin.FastInfoset
 				writeBits(bits, index);
 			}
 			
-			if (octets2 > 0)
+			if (remainingBits > 0)
 			{
 				// The last partial octet is filled with 1 bits: with 4 bits used, (1 << 4) - 1 =
 				// 0x0F is ORed in before writing. _b is then cleared, so that an octet of all 1
 				// bits is not taken for a held termination.
-				_b |= ((1 << (8 - octets2)) - 1);
+				_b |= ((1 << (8 - remainingBits)) - 1);
 				write(_b);
 				_b = 0;
 			}
@@ -2469,7 +2469,7 @@ namespace Sysalin.FastInfoset
 				get
 				{
 					// Reports the bytes written since the last Reset.
-					return Enclosing_Instance._encodingBufferIndex;
+					return EnclosingInstance._encodingBufferIndex;
 				}
 				
 			}
@@ -2509,7 +2509,7 @@ namespace Sysalin.FastInfoset
 			{
 				this.enclosingInstance = enclosingInstance;
 			}
-			public Encoder Enclosing_Instance
+			public Encoder EnclosingInstance
 			{
 				get
 				{
@@ -2522,16 +2522,16 @@ namespace Sysalin.FastInfoset
 			{
                 // When full, capacity doubles, or matches the index if that is larger, and the
                 // used bytes are copied before appending; only the low 8 bits of b are kept.
-                if (Enclosing_Instance._encodingBufferIndex < Enclosing_Instance._encodingBuffer.Length)
+                if (EnclosingInstance._encodingBufferIndex < EnclosingInstance._encodingBuffer.Length)
 				{
-				    Enclosing_Instance._encodingBuffer[Enclosing_Instance._encodingBufferIndex++] = (byte)b;
+				    EnclosingInstance._encodingBuffer[EnclosingInstance._encodingBufferIndex++] = (byte)b;
 				}
 				else
 				{
-                    byte[] newEncodingBuffer = new byte[System.Math.Max(Enclosing_Instance._encodingBuffer.Length << 1, Enclosing_Instance._encodingBufferIndex)];
-                    System.Buffer.BlockCopy(Enclosing_Instance._encodingBuffer, 0, newEncodingBuffer, 0, Enclosing_Instance._encodingBufferIndex);
-                    Enclosing_Instance._encodingBuffer = newEncodingBuffer;
-                    Enclosing_Instance._encodingBuffer[Enclosing_Instance._encodingBufferIndex++] = (byte)b;
+                    byte[] newEncodingBuffer = new byte[System.Math.Max(EnclosingInstance._encodingBuffer.Length << 1, EnclosingInstance._encodingBufferIndex)];
+                    System.Buffer.BlockCopy(EnclosingInstance._encodingBuffer, 0, newEncodingBuffer, 0, EnclosingInstance._encodingBufferIndex);
+                    EnclosingInstance._encodingBuffer = newEncodingBuffer;
+                    EnclosingInstance._encodingBuffer[EnclosingInstance._encodingBufferIndex++] = (byte)b;
 				}
 			}
 			public override void WriteByte(byte b)
@@ -2553,26 +2553,26 @@ namespace Sysalin.FastInfoset
 					return ;
 				}
 				
-				int newLen = Enclosing_Instance._encodingBufferIndex + len;
-				if (newLen > Enclosing_Instance._encodingBuffer.Length)
+				int newLen = EnclosingInstance._encodingBufferIndex + len;
+				if (newLen > EnclosingInstance._encodingBuffer.Length)
 				{
                     // Grows to the larger of double the capacity and the needed size, e.g.
                     // capacity 512 holding 500 plus 100 more gives 1024.
-                    byte[] newEncodingBuffer = new byte[System.Math.Max(Enclosing_Instance._encodingBuffer.Length << 1, newLen)];
-                    System.Buffer.BlockCopy(Enclosing_Instance._encodingBuffer, 0, newEncodingBuffer, 0, Enclosing_Instance._encodingBufferIndex);
-                    Enclosing_Instance._encodingBuffer = newEncodingBuffer;
+                    byte[] newEncodingBuffer = new byte[System.Math.Max(EnclosingInstance._encodingBuffer.Length << 1, newLen)];
+                    System.Buffer.BlockCopy(EnclosingInstance._encodingBuffer, 0, newEncodingBuffer, 0, EnclosingInstance._encodingBufferIndex);
+                    EnclosingInstance._encodingBuffer = newEncodingBuffer;
 				}
 				
-                System.Buffer.BlockCopy(b, off, Enclosing_Instance._encodingBuffer, Enclosing_Instance._encodingBufferIndex, len);
+                System.Buffer.BlockCopy(b, off, EnclosingInstance._encodingBuffer, EnclosingInstance._encodingBufferIndex, len);
 				
-				Enclosing_Instance._encodingBufferIndex = newLen;
+				EnclosingInstance._encodingBufferIndex = newLen;
 			}
 			
 			public void  Reset()
 			{
 				// Rewinds to offset 0 without clearing bytes; the algorithm encoders call it
 				// before each use so the length counts only the new output.
-				Enclosing_Instance._encodingBufferIndex = 0;
+				EnclosingInstance._encodingBufferIndex = 0;
 			}
 		}
 	}

@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport floatList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, floatList, this));
+			matchWhiteSpaceDelimnatedWords(s, new FloatWordListener(s, start, floatList, this));
 			
 			return generateArrayFromList(floatList);
 		}
@@ -74,9 +74,9 @@ namespace Sysalin.FastInfoset
 		/// Receives word boundaries as positions within cb and appends each parsed float to the
 		/// shared list.
 		/// </summary>
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class FloatWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport floatList, FloatEncodingAlgorithm enclosingInstance)
+			public FloatWordListener(System.String cb, int start, SupportClass.ListCollectionSupport floatList, FloatEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, floatList, enclosingInstance);
 			}
@@ -91,7 +91,7 @@ namespace Sysalin.FastInfoset
 			private int start;
 			private SupportClass.ListCollectionSupport floatList;
 			private FloatEncodingAlgorithm enclosingInstance;
-			public FloatEncodingAlgorithm Enclosing_Instance
+			public FloatEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{

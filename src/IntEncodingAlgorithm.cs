@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
             System.String s = new System.String(ch, start, length);
             SupportClass.ListCollectionSupport integerList = new SupportClass.ListCollectionSupport();
 
-            matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, integerList, this));
+            matchWhiteSpaceDelimnatedWords(s, new IntWordListener(s, start, integerList, this));
 
             return generateArrayFromList(integerList);
         }
@@ -74,9 +74,9 @@ namespace Sysalin.FastInfoset
         /// Receives word boundaries as positions within cb and appends each parsed integer to the
         /// shared list.
         /// </summary>
-        private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+        private class IntWordListener : BuiltInEncodingAlgorithm.WordListener
         {
-            public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport integerList, IntEncodingAlgorithm enclosingInstance)
+            public IntWordListener(System.String cb, int start, SupportClass.ListCollectionSupport integerList, IntEncodingAlgorithm enclosingInstance)
             {
                 InitBlock(cb, start, integerList, enclosingInstance);
             }
@@ -91,7 +91,7 @@ namespace Sysalin.FastInfoset
             private int start;
             private SupportClass.ListCollectionSupport integerList;
             private IntEncodingAlgorithm enclosingInstance;
-            public IntEncodingAlgorithm Enclosing_Instance
+            public IntEncodingAlgorithm EnclosingInstance
             {
                 get
                 {

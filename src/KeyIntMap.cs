@@ -31,10 +31,10 @@ namespace Sysalin.FastInfoset
 			internal int _hash;
 			internal int _value;
 			
-			public BaseEntry(int hash, int valueTemp)
+			public BaseEntry(int hash, int value)
 			{
 				_hash = hash;
-				_value = valueTemp;
+				_value = value;
 			}
 		}
 		

@@ -66,7 +66,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport longList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, longList, this));
+			matchWhiteSpaceDelimnatedWords(s, new LongWordListener(s, start, longList, this));
 			
 			return generateArrayFromList(longList);
 		}
@@ -75,9 +75,9 @@ namespace Sysalin.FastInfoset
 		/// Receives word boundaries as positions within cb and appends each parsed long to the
 		/// shared list.
 		/// </summary>
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class LongWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport longList, LongEncodingAlgorithm enclosingInstance)
+			public LongWordListener(System.String cb, int start, SupportClass.ListCollectionSupport longList, LongEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, longList, enclosingInstance);
 			}
@@ -92,7 +92,7 @@ namespace Sysalin.FastInfoset
 			private int start;
 			private SupportClass.ListCollectionSupport longList;
 			private LongEncodingAlgorithm enclosingInstance;
-			public LongEncodingAlgorithm Enclosing_Instance
+			public LongEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{

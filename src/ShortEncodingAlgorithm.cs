@@ -53,7 +53,7 @@ namespace Sysalin.FastInfoset
 			// at ch[start].
 			System.String text = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport shortList = new SupportClass.ListCollectionSupport();
-			matchWhiteSpaceDelimnatedWords(text, new AnonymousClassWordListener(text, start, shortList, this));
+			matchWhiteSpaceDelimnatedWords(text, new ShortWordListener(text, start, shortList, this));
 			return generateArrayFromList(shortList);
 		}
 		
@@ -89,8 +89,8 @@ namespace Sysalin.FastInfoset
 				int n = SupportClass.ReadInput(s, b, 0, b.Length);
 				if (n == SHORT_SIZE)
 				{
-					int anInt = ((b[0] & 0xFF) << 8) | (b[1] & 0xFF);
-					shortList.Add((short) anInt);
+					int value = ((b[0] & 0xFF) << 8) | (b[1] & 0xFF);
+					shortList.Add((short) value);
 				}
 				else if (n != - 1)
 				{
@@ -103,8 +103,8 @@ namespace Sysalin.FastInfoset
 							throw new System.IO.EndOfStreamException();
 						n += t;
 					}
-					int anInt2 = ((b[0] & 0xFF) << 8) | (b[1] & 0xFF);
-					shortList.Add((short) anInt2);
+					int value = ((b[0] & 0xFF) << 8) | (b[1] & 0xFF);
+					shortList.Add((short) value);
 				}
 				else 
 				{
@@ -169,7 +169,7 @@ namespace Sysalin.FastInfoset
 			return sarray;
 		}
 		
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class ShortWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
 			private System.String cb;
 			private int start;
@@ -183,7 +183,7 @@ namespace Sysalin.FastInfoset
 				this.shortList = shortList;
 				this.enclosingInstance = enclosingInstance;
 			}
-			public ShortEncodingAlgorithm Enclosing_Instance
+			public ShortEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{
@@ -191,7 +191,7 @@ namespace Sysalin.FastInfoset
 				}
 				
 			}
-			public AnonymousClassWordListener(System.String cb, int start, SupportClass.ListCollectionSupport shortList, ShortEncodingAlgorithm enclosingInstance)
+			public ShortWordListener(System.String cb, int start, SupportClass.ListCollectionSupport shortList, ShortEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, shortList, enclosingInstance);
 			}

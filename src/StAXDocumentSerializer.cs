@@ -337,16 +337,16 @@ namespace Sysalin.FastInfoset
 
         /// <summary> Writes an attribute within the current start tag (see nextTag)
         /// </summary>
-        public void writeAttribute(System.String localName, char[] valueTemp)
+        public void writeAttribute(System.String localName, char[] value)
         {
             // An attribute in no namespace gets empty prefix and URI.
-            writeAttribute(System.String.Empty, System.String.Empty, localName, valueTemp);
+            writeAttribute(System.String.Empty, System.String.Empty, localName, value);
         }
 
 
         /// <summary> Writes an attribute within the current start tag (see nextTag)
         /// </summary>
-        public void writeAttribute(System.String namespaceURI, System.String localName, char[] valueTemp)
+        public void writeAttribute(System.String namespaceURI, System.String localName, char[] value)
         {
             System.String prefix = System.String.Empty;
             if (namespaceURI.Length > 0)
@@ -368,7 +368,7 @@ namespace Sysalin.FastInfoset
                 }
             }
 
-            writeAttribute(prefix, namespaceURI, localName, valueTemp);
+            writeAttribute(prefix, namespaceURI, localName, value);
         }
 
 
@@ -377,7 +377,7 @@ namespace Sysalin.FastInfoset
         public void writeAttribute(System.String prefix,
                                    System.String namespaceURI,
                                    System.String localName,
-                                   char[] valueTemp)
+                                   char[] value)
         {
             // Attributes are only accepted while a start tag is pending, since after the flush its
             // attribute list is already written.
@@ -404,7 +404,7 @@ namespace Sysalin.FastInfoset
             _attributesArray[_attributesArrayIndex].localName = localName;
             // The caller's array is stored by reference, not copied, so its contents must stay
             // unchanged until the start tag is flushed.
-            _attributesArray[_attributesArrayIndex].characters = valueTemp;
+            _attributesArray[_attributesArrayIndex].characters = value;
             _attributesArray[_attributesArrayIndex].algorithmURI = null;
             _attributesArray[_attributesArrayIndex].algorithmID = -1;
             _attributesArray[_attributesArrayIndex].algorithmData = null;

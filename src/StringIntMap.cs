@@ -20,7 +20,7 @@ namespace Sysalin.FastInfoset
 			internal string _key;
 			internal Entry _next;
 			
-			public Entry(string key, int hash, int valueTemp, Entry next):base(hash, valueTemp)
+			public Entry(string key, int hash, int value, Entry next):base(hash, value)
 			{
 				_key = key;
 				_next = next;
@@ -98,10 +98,10 @@ namespace Sysalin.FastInfoset
 			int hash = hashHash(key.GetHashCode());
 			if (_readOnlyMap != null)
 			{
-				int value_Renamed = _readOnlyMap.Get(key, hash);
-				if (value_Renamed != - 1)
+				int value = _readOnlyMap.Get(key, hash);
+				if (value != - 1)
 				{
-					return value_Renamed;
+					return value;
 				}
 			}
 			
@@ -134,11 +134,11 @@ namespace Sysalin.FastInfoset
             addEntry(key, hash, _size + _readOnlyMapSize, index);
         }
 	    
-		private void  addEntry(string key, int hash, int valueTemp, int bucketIndex)
+		private void  addEntry(string key, int hash, int value, int bucketIndex)
 		{
 			// The new entry becomes the head of the bucket's chain.
 			Entry e = _table[bucketIndex];
-			_table[bucketIndex] = new Entry(key, hash, valueTemp, e);
+			_table[bucketIndex] = new Entry(key, hash, value, e);
 			
 			// Compares the count from before this insert, so the table doubles on the insert made
 			// once the count already equals the threshold.
@@ -146,7 +146,7 @@ namespace Sysalin.FastInfoset
 			{
 				resize(2 * _table.Length);
 			}
-			lastAssignedIndex = valueTemp;
+			lastAssignedIndex = value;
 		}
 		
 		public int Get(string key)
@@ -162,10 +162,10 @@ namespace Sysalin.FastInfoset
         {
             if (_readOnlyMap != null)
             {
-                int value_Renamed = _readOnlyMap.Get(key, hash);
-                if (value_Renamed != - 1)
+                int value = _readOnlyMap.Get(key, hash);
+                if (value != - 1)
                 {
-                    return value_Renamed;
+                    return value;
                 }
             }
 

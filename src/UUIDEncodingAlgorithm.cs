@@ -59,7 +59,7 @@ namespace Sysalin.FastInfoset
 			var s = new string(ch, start, length);
 			var list = new SupportClass.ListCollectionSupport();
 
-			matchWhiteSpaceDelimnatedWords(s, new AnonymousClassWordListener(s, start, list, this));
+			matchWhiteSpaceDelimnatedWords(s, new UUIDWordListener(s, start, list, this));
 
 			return generateArrayFromList(list);
 		}
@@ -138,14 +138,14 @@ namespace Sysalin.FastInfoset
 		}
 
 
-		private class AnonymousClassWordListener : BuiltInEncodingAlgorithm.WordListener
+		private class UUIDWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
 			private string cb;
 			private int start;
 			private SupportClass.ListCollectionSupport longList;
 			private UUIDEncodingAlgorithm enclosingInstance;
 
-			public AnonymousClassWordListener(string cb, int start, SupportClass.ListCollectionSupport longList, UUIDEncodingAlgorithm enclosingInstance)
+			public UUIDWordListener(string cb, int start, SupportClass.ListCollectionSupport longList, UUIDEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, longList, enclosingInstance);
 			}
@@ -158,7 +158,7 @@ namespace Sysalin.FastInfoset
 				this.enclosingInstance = enclosingInstance;
 			}
 
-			public UUIDEncodingAlgorithm Enclosing_Instance
+			public UUIDEncodingAlgorithm EnclosingInstance
 			{
 				get
 				{
@@ -171,9 +171,9 @@ namespace Sysalin.FastInfoset
 				// end is exclusive; each word adds msb and then lsb, so every successful word
 				// grows the list by exactly two.
 				var s = cb.Substring(start, end - start);
-				Enclosing_Instance.fromUUIDString(s);
-				longList.Add((object)Enclosing_Instance._msb);
-				longList.Add((object)Enclosing_Instance._lsb);
+				EnclosingInstance.fromUUIDString(s);
+				longList.Add((object)EnclosingInstance._msb);
+				longList.Add((object)EnclosingInstance._lsb);
 			}
 		}
 	}

@@ -22,7 +22,7 @@ namespace Sysalin.FastInfoset
         // parser events
         private const int START_ELEMENT = 0;
         /// <summary>
-        /// These codes double as indexes into __eventNodeTypeMap and must match the event codes the
+        /// These codes double as indexes into _eventNodeTypeMap and must match the event codes the
         /// parser returns from next and holds in _eventType, so renumbering any of them breaks the
         /// mapping in RefreshReaderState.
         /// </summary>
@@ -46,7 +46,7 @@ namespace Sysalin.FastInfoset
         private Stream _input;
         /// <summary>
         /// Name reported by LocalName, Prefix, NamespaceURI and Name: the element name, the
-        /// attribute name while positioned on an attribute, the PI target, or __emptyQName after a
+        /// attribute name while positioned on an attribute, the PI target, or _emptyQName after a
         /// reset or at the end of the document.
         /// </summary>
         private QualifiedName _qName;
@@ -228,7 +228,7 @@ namespace Sysalin.FastInfoset
         private bool _closeInput = true;
 
         // maps parser event to XmlNodeType
-        private readonly XmlNodeType[] __eventNodeTypeMap = {
+        private readonly XmlNodeType[] _eventNodeTypeMap = {
         XmlNodeType.Element,               //START_ELEMENT = 0
         XmlNodeType.EndElement,                //END_ELEMENT = 1,
         XmlNodeType.ProcessingInstruction, //PI = 2,
@@ -861,7 +861,7 @@ namespace Sysalin.FastInfoset
             // stream and the name table.
             _readState = ReadState.Initial;
             _currentAttributeIndex = -1;
-            _qName = __emptyQName;
+            _qName = _emptyQName;
             _data = null;
             _dataAsString = null;
             _hasValue = false;
@@ -1801,7 +1801,7 @@ namespace Sysalin.FastInfoset
             {
                 try
                 {
-                    int _readEvent = _internalParser.next();
+                    int readEvent = _internalParser.next();
 
                     // reset attribute index to indicate not on attribute
                     _currentAttributeIndex = -1;
@@ -1814,7 +1814,7 @@ namespace Sysalin.FastInfoset
 
                     // Every event except END_DOCUMENT leaves the reader Interactive. END_DOCUMENT
                     // sets EndOfFile and returns false.
-                    if (_readEvent != END_DOCUMENT)
+                    if (readEvent != END_DOCUMENT)
                     {
                         _readState = ReadState.Interactive;
                         return true;
@@ -1842,7 +1842,7 @@ namespace Sysalin.FastInfoset
         internal void RefreshReaderState()
         {
             // Rebuilds the public view from the parser's current event. It clears the caches,
-            // takes HasValue from the parser, and maps the node type through __eventNodeTypeMap by
+            // takes HasValue from the parser, and maps the node type through _eventNodeTypeMap by
             // event code.
             int eventType = _internalParser._eventType;
 
@@ -1852,13 +1852,13 @@ namespace Sysalin.FastInfoset
             _hasValue = _internalParser.hasValue();
             // An event code outside the map puts the reader into Error with node type None, and no
             // name or value is set.
-            if (eventType < 0 || eventType > __eventNodeTypeMap.Length)
+            if (eventType < 0 || eventType > _eventNodeTypeMap.Length)
             {
                 _nodeType = System.Xml.XmlNodeType.None;
                 _readState = System.Xml.ReadState.Error;
                 return;
             }
-            _nodeType = __eventNodeTypeMap[eventType];
+            _nodeType = _eventNodeTypeMap[eventType];
             switch (eventType)
             {
                 case START_ELEMENT:
@@ -1891,12 +1891,12 @@ namespace Sysalin.FastInfoset
                     // Text-like nodes, entity references and the document type declaration have
                     // no name here and report one level below the parser's stack count. Their
                     // value is fetched lazily by Data or Value.
-                    _qName = __emptyQName;
+                    _qName = _emptyQName;
                     _depthIncrement = 1;
                     break;
                 case END_DOCUMENT:
                     // reached the end of the document
-                    _qName = __emptyQName;
+                    _qName = _emptyQName;
                     // Clears the name and sets EndOfFile. Read sets the same state again after
                     // this returns.
                     _readState = ReadState.EndOfFile;
@@ -1930,7 +1930,7 @@ namespace Sysalin.FastInfoset
         }
 
         /// Uninitalized qualified name
-        private static QualifiedName __emptyQName = new QualifiedName(String.Empty,
+        private static QualifiedName _emptyQName = new QualifiedName(String.Empty,
                 String.Empty,
                 String.Empty,
                 String.Empty);
