@@ -13,7 +13,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Each octet is one byte of the data, so the lengths are equal.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			return octetLength;
 		}
@@ -36,13 +36,13 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Copies the bytes from sourceOffset into the byte[] output from outputIndex, at most
 		/// outputCount of them, moves sourceOffset past them and returns how many were copied.
-		/// sourceCount is the end position in source, not a count: the readers pass the end of
-		/// the data and loop while the offset is below it. Example: 5 bytes read with outputCount 3
+		/// sourceEnd is the end position in source: the readers pass the end of the data and loop
+		/// while the offset is below it. Example: 5 bytes read with outputCount 3
 		/// give 3 bytes and then 2.
 		/// </summary>
-		public override int decodeFromBytes(byte[] source, ref int sourceOffset, int sourceCount, Object output, int outputIndex, int outputCount)
+		public override int decodeFromBytes(byte[] source, ref int sourceOffset, int sourceEnd, Object output, int outputIndex, int outputCount)
 		{
-			int n = System.Math.Min(outputCount, sourceCount - sourceOffset);
+			int n = System.Math.Min(outputCount, sourceEnd - sourceOffset);
 			System.Array.Copy(source, sourceOffset, (byte[]) output, outputIndex, n);
 			sourceOffset += n;
 			return n;
@@ -87,23 +87,23 @@ namespace Sysalin.FastInfoset
 		/// Decodes whole groups of four base64 characters from ch[start], skipping whitespace,
 		/// into the byte[] output from outputIndex for as long as a group's bytes fit in the
 		/// outputCount bytes of room; moves start past the groups used and returns how many bytes
-		/// were written. length is the end position in ch, not a count: the readers pass the end
-		/// of the text and loop while start is below it. A group gives 3 bytes, or 2 or 1 when it ends
+		/// were written. end is the end position in ch: the readers pass the end of the text and
+		/// loop while start is below it. A group gives 3 bytes, or 2 or 1 when it ends
 		/// in "=" or "==", so room for 3 bytes always takes at least one group. Example: "AQID BA=="
 		/// read with outputCount 3 gives 1 2 3 and then 4. Text that ends in part of a group, or
 		/// a group that is not base64, throws FormatException.
 		/// </summary>
-		public override int convertFromCharacters(char[] ch, ref int start, int length, Object output, int outputIndex, int outputCount)
+		public override int convertFromCharacters(char[] ch, ref int start, int end, Object output, int outputIndex, int outputCount)
 		{
 			byte[] bdata = (byte[]) output;
 			char[] group = new char[4];
 			int written = 0;
 			int i = start;
-			while (i < length)
+			while (i < end)
 			{
 				// Gathers the next four characters that are not whitespace.
 				int g = 0;
-				while (i < length && g < 4)
+				while (i < end && g < 4)
 				{
 					if (!System.Char.IsWhiteSpace(ch[i]))
 					{

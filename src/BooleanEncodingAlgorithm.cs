@@ -17,7 +17,7 @@ namespace Sysalin.FastInfoset
 		/// The octet length alone does not tell how many bits of the last octet are unused, so
 		/// this is not supported; use the overload that also takes the first octet.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			throw new System.NotSupportedException();
 		}
@@ -27,7 +27,7 @@ namespace Sysalin.FastInfoset
 		/// values. A zero length, or an unused bit count above 7 or larger than the octets can
 		/// hold, throws EncodingAlgorithmException.
 		/// </summary>
-		public int getPrimtiveLengthFromOctetLength(int octetLength, int firstOctet)
+		public int getPrimitiveLengthFromOctetLength(int octetLength, int firstOctet)
 		{
 			if (octetLength == 0)
 			{
@@ -56,7 +56,7 @@ namespace Sysalin.FastInfoset
 			// The length check runs before any bit is read. The first octet is read only when
 			// there is one.
 			int firstOctet = (length > 0) ? b[start] : 0;
-			bool[] bdata = new bool[getPrimtiveLengthFromOctetLength(length, firstOctet)];
+			bool[] bdata = new bool[getPrimitiveLengthFromOctetLength(length, firstOctet)];
 			decodeFromBytesToBooleanArray(bdata, 0, b, start, length);
 			
 			return bdata;
@@ -87,7 +87,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport booleanList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new BooleanWordListener(s, start, booleanList, this));
+			matchWhiteSpaceDelimitedWords(s, new BooleanWordListener(s, start, booleanList, this));
 			
 			return generateArrayFromList(booleanList);
 		}

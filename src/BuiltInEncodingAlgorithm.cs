@@ -16,7 +16,7 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		internal static readonly System.Text.RegularExpressions.Regex SPACE_PATTERN = new System.Text.RegularExpressions.Regex(@"\s");
 		
-		public abstract int getPrimtiveLengthFromOctetLength(int octetLength);
+		public abstract int getPrimitiveLengthFromOctetLength(int octetLength);
 		
 		public abstract int getOctetLengthFromPrimitiveLength(int primitiveLength);
 		
@@ -32,7 +32,7 @@ namespace Sysalin.FastInfoset
 		
 		public abstract void  convertToCharacters(System.Object data, System.Text.StringBuilder s);
 		
-		public virtual void  matchWhiteSpaceDelimnatedWords(System.String cb, WordListener wl)
+		public virtual void  matchWhiteSpaceDelimitedWords(System.String cb, WordListener wl)
 		{
 			// Each match ends the current word, which is reported to the listener as [start, end);
 			// empty words between adjacent spaces are skipped. E.g. "1  2" gives word(0, 1) and
@@ -76,7 +76,7 @@ namespace Sysalin.FastInfoset
 			return s;
 		}
 		
-		public virtual int convertFromCharacters(char[] ch, ref int start, int length, System.Object output, int outputIndex, int outputCount)
+		public virtual int convertFromCharacters(char[] ch, ref int start, int end, System.Object output, int outputIndex, int outputCount)
 		{
 			throw new System.NotSupportedException();
 		}
@@ -93,7 +93,7 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public virtual int decodeFromBytes(byte[] source, ref int sourceOffset, int sourceCount, System.Object output, int outputIndex, int outputCount)
+		public virtual int decodeFromBytes(byte[] source, ref int sourceOffset, int sourceEnd, System.Object output, int outputIndex, int outputCount)
 		{
 			throw new System.NotSupportedException();
 		}

@@ -168,9 +168,9 @@ namespace Sysalin.FastInfoset
 			return _registeredEncodingAlgorithms;
 		}
 		
-		public void  setExternalVocabularies(System.Collections.IDictionary referencedVocabualries)
+		public void  setExternalVocabularies(System.Collections.IDictionary referencedVocabularies)
 		{
-			_externalVocabularies = referencedVocabualries;
+			_externalVocabularies = referencedVocabularies;
 		}
 		
 		public void  setDynamicVocabulary(Vocabulary v)
@@ -183,7 +183,7 @@ namespace Sysalin.FastInfoset
 			throw new System.NotSupportedException();
 		}
 		
-		public Vocabulary getIntitialVocabulary()
+		public Vocabulary getInitialVocabulary()
 		{
 			throw new System.NotSupportedException();
 		}
@@ -601,7 +601,7 @@ namespace Sysalin.FastInfoset
 			return decodeNonEmptyOctetStringOnSecondBitAsUtf8String();
 		}
 		
-		public System.String decodeVersion()
+		public System.String decodeOtherString()
 		{
 			int algorithm = decodeNonIdentifyingStringOnFirstBit();
 			switch (algorithm)
@@ -1071,7 +1071,7 @@ namespace Sysalin.FastInfoset
 					{
 						// Set prefix index to zero
 						_prefixIndex = 0;
-						if (DecoderStateTables.ISTRING_PREFIX_NAMESPACE[peak()] != 0xa)
+						if (DecoderStateTables.ISTRING_PREFIX_NAMESPACE[peek()] != 0xa)
 						{
 							throw new FastInfosetException(CommonResourceBundle.GetString("message_wrongNamespaceName"));
 						}
@@ -1126,7 +1126,7 @@ namespace Sysalin.FastInfoset
 					{
 						// Set prefix index to zero
 						_prefixIndex = 0;
-						if (DecoderStateTables.ISTRING_PREFIX_NAMESPACE[peak()] != 0xa)
+						if (DecoderStateTables.ISTRING_PREFIX_NAMESPACE[peek()] != 0xa)
 						{
 							throw new FastInfosetException(CommonResourceBundle.GetString("message_wrongNamespaceName"));
 						}
@@ -1519,9 +1519,9 @@ namespace Sysalin.FastInfoset
 				bits++;
 			}
 			int terminatingValue = ( 1 << bits) - 1;
-			int sixBitCharacters = (_octetBufferLength << 3) / bits;
+			int characterCount = (_octetBufferLength << 3) / bits;
 			
-			if (sixBitCharacters == 0)
+			if (characterCount == 0)
 			{
 				//encoding should have used the empty string
 				throw new System.IO.IOException("");
@@ -1529,13 +1529,13 @@ namespace Sysalin.FastInfoset
 			
 			_charBufferLength = 0;
 			
-			if (_charBuffer.Length < sixBitCharacters)
+			if (_charBuffer.Length < characterCount)
 			{
-				_charBuffer = new char[sixBitCharacters];
+				_charBuffer = new char[characterCount];
 			}
 			
 			resetBits();
-			for (int i = 0; i < sixBitCharacters; i++)
+			for (int i = 0; i < characterCount; i++)
 			{
 				int c = readBits(bits);
 				if (bits < 8 && c == terminatingValue)
@@ -1827,7 +1827,7 @@ namespace Sysalin.FastInfoset
 			return _octetBuffer[0] & 0xFF;
 		}
 		
-		internal int peak()
+		internal int peek()
 		{
 			if (_octetBufferOffset < (_octetBufferEnd))
 				return _octetBuffer[_octetBufferOffset] & 0xFF;
@@ -1844,7 +1844,7 @@ namespace Sysalin.FastInfoset
 		internal bool _isFastInfosetDocument()
 		{
 			// Test to see if the buffer needs to be refilled
-			peak();
+			peek();
 			
 			int start = _octetBufferOffset;
 			

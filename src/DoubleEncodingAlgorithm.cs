@@ -15,7 +15,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Example: 16 octets give 2 doubles; 12 octets throw EncodingAlgorithmException.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			if (octetLength % DOUBLE_SIZE != 0)
 			{
@@ -35,7 +35,7 @@ namespace Sysalin.FastInfoset
 		public override Object decodeFromBytes(byte[] b, int start, int length)
 		{
 			// The length check runs before any byte is read.
-			double[] ddata = new double[getPrimtiveLengthFromOctetLength(length)];
+			double[] ddata = new double[getPrimitiveLengthFromOctetLength(length)];
 			decodeFromBytesToDoubleArray(ddata, 0, b, start, length);
 			
 			return ddata;
@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport doubleList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new DoubleWordListener(s, start, doubleList, this));
+			matchWhiteSpaceDelimitedWords(s, new DoubleWordListener(s, start, doubleList, this));
 			
 			return generateArrayFromList(doubleList);
 		}

@@ -114,7 +114,7 @@ namespace Sysalin.FastInfoset
 		/// <summary> The upper size of the optional chunk used when encoding a character content event.
 		/// *
 		/// </summary>
-		internal int characterContentChunkSizeContraint;
+		internal int characterContentChunkSizeConstraint;
 		
 		/// <summary> Flag indicating whether the encoding should use UTF-8 or UTF-16.</summary>
 		internal bool _encodingStringsAsUtf8 = true;
@@ -153,7 +153,7 @@ namespace Sysalin.FastInfoset
 			_charBuffer = new char[512];
 			_registeredEncodingAlgorithms = new System.Collections.Hashtable();
 			attributeValueSizeConstraint = ATTRIBUTE_VALUE_SIZE_CONSTRAINT;
-			characterContentChunkSizeContraint = CHARACTER_CONTENT_CHUNK_SIZE_CONSTRAINT;
+			characterContentChunkSizeConstraint = CHARACTER_CONTENT_CHUNK_SIZE_CONSTRAINT;
 			_encodingBufferOutputStream = new EncodingBufferOutputStream(this);
 		}
 		
@@ -242,7 +242,7 @@ namespace Sysalin.FastInfoset
 			throw new System.NotSupportedException();
 		}
 		
-		public void  setIntitialVocabulary(Vocabulary initialVocabulary)
+		public void  setInitialVocabulary(Vocabulary initialVocabulary)
 		{
 			throw new System.NotSupportedException();
 		}
@@ -303,7 +303,7 @@ namespace Sysalin.FastInfoset
 			{
 				size = 0;
 			}
-			characterContentChunkSizeContraint = size;
+			characterContentChunkSizeConstraint = size;
 			// The attribute-value limit is overwritten too, so call setAttributeValueSizeLimit
 			// afterwards if it should differ.
 			attributeValueSizeConstraint = size;
@@ -316,7 +316,7 @@ namespace Sysalin.FastInfoset
 		/// </returns>
 		public int getCharacterContentChunkSizeLimit()
 		{
-			return characterContentChunkSizeContraint;
+			return characterContentChunkSizeConstraint;
 		}
 		
 		public void  setAttributeValueSizeLimit(int size)
@@ -527,7 +527,7 @@ namespace Sysalin.FastInfoset
 			// Chunks shorter than the limit are offered to the character content table, longer
 			// ones always go out as literals. encodeCharactersNoClone differs only in passing
 			// false as the map's clone argument.
-			bool addToTable = length < characterContentChunkSizeContraint;
+			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnThirdBit(ch, start, length, _v.characterContentChunk, addToTable, true);
 		}
 		
@@ -543,7 +543,7 @@ namespace Sysalin.FastInfoset
 		/// </param>
 		internal void  encodeCharactersNoClone(char[] ch, int start, int length)
 		{
-			bool addToTable = length < characterContentChunkSizeContraint;
+			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnThirdBit(ch, start, length, _v.characterContentChunk, addToTable, false);
 		}
 		
@@ -625,7 +625,7 @@ namespace Sysalin.FastInfoset
 			
 			encodeIdentifyingNonEmptyStringOnFirstBit(target, _v.otherNCName);
 			
-			bool addToTable = data.Length < characterContentChunkSizeContraint;
+			bool addToTable = data.Length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnFirstBit(data, _v.otherString, addToTable);
 		}
 		
@@ -647,7 +647,7 @@ namespace Sysalin.FastInfoset
 			// false as the map's clone argument.
 			write(0xE2);
 			
-			bool addToTable = length < characterContentChunkSizeContraint;
+			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnFirstBit(ch, start, length, _v.otherString, addToTable, true);
 		}
 		
@@ -666,7 +666,7 @@ namespace Sysalin.FastInfoset
 		{
 			write(0xE2);
 			
-			bool addToTable = length < characterContentChunkSizeContraint;
+			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnFirstBit(ch, start, length, _v.otherString, addToTable, false);
 		}
 		
@@ -1514,7 +1514,7 @@ namespace Sysalin.FastInfoset
 			_b = (id & 0x3F) << 2;
 			
 			// Write out the octet length
-			encodeNonZeroOctetStringLengthOnSenventhBit(length);
+			encodeNonZeroOctetStringLengthOnSeventhBit(length);
 			
 			// Write the encoded octets
 			write(d, start, length);
@@ -1541,7 +1541,7 @@ namespace Sysalin.FastInfoset
 			_encodingBufferOutputStream.Reset();
 			ea.encodeToOutputStream(data, _encodingBufferOutputStream);
 			// Write out the octet length
-			encodeNonZeroOctetStringLengthOnSenventhBit(_encodingBufferIndex);
+			encodeNonZeroOctetStringLengthOnSeventhBit(_encodingBufferIndex);
 
 			// Write the encoded octets
 			write(_encodingBuffer, _encodingBufferIndex);
@@ -1572,7 +1572,7 @@ namespace Sysalin.FastInfoset
 			int octetLength = BuiltInEncodingAlgorithmFactory.table[id].getOctetLengthFromPrimitiveLength(length);
 			
 			// Write out the length of the encoding data
-			encodeNonZeroOctetStringLengthOnSenventhBit(octetLength);
+			encodeNonZeroOctetStringLengthOnSeventhBit(octetLength);
 			
 			// Ensure the buffer is large enough to write encoded data
 			ensureSize(octetLength);
@@ -1598,7 +1598,7 @@ namespace Sysalin.FastInfoset
 			length = encodeUTF8String(c, start, length);
 			
 			// Write out the length of the encoding data
-			encodeNonZeroOctetStringLengthOnSenventhBit(length);
+			encodeNonZeroOctetStringLengthOnSeventhBit(length);
 			
 			// Write the encoded data which has been encoded to the _encodingBuffer
 			write(_encodingBuffer, length);
@@ -1754,7 +1754,7 @@ namespace Sysalin.FastInfoset
 		internal void  encodeNonEmptyCharacterStringOnSeventhBit(char[] array, int start, int length)
 		{
 			length = (_encodingStringsAsUtf8) ? encodeUTF8String(array, start, length) : encodeUtf16String(array, start, length);
-			encodeNonZeroOctetStringLengthOnSenventhBit(length);
+			encodeNonZeroOctetStringLengthOnSeventhBit(length);
 			write(_encodingBuffer, length);
 		}
 		
@@ -1778,7 +1778,7 @@ namespace Sysalin.FastInfoset
 			int octets = length / 2;
 			int remainingCharacters = length % 2;
 			
-			encodeNonZeroOctetStringLengthOnSenventhBit(octets + remainingCharacters);
+			encodeNonZeroOctetStringLengthOnSeventhBit(octets + remainingCharacters);
 			ensureSize(octets + remainingCharacters);
 			
 			// Encode 2 characters per octet
@@ -1831,7 +1831,7 @@ namespace Sysalin.FastInfoset
 			
 			int octetsTotal = octets + ((remainingBits > 0)?1:0);
 			
-			encodeNonZeroOctetStringLengthOnSenventhBit(octetsTotal);
+			encodeNonZeroOctetStringLengthOnSeventhBit(octetsTotal);
 			// resetBits runs after the length is written, clearing _b, which still held the id
 			// bits, so packing starts on an empty octet.
 			resetBits();
@@ -1907,7 +1907,7 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		/// <param name="length">the length in octets to encode.
 		/// </param>
-		internal void  encodeNonZeroOctetStringLengthOnSenventhBit(int length)
+		internal void  encodeNonZeroOctetStringLengthOnSeventhBit(int length)
 		{
 			// 1 or 2 add length - 1 to _b; 3 to 258 add 0x2 then length - 3; beyond that add 0x3
 			// and four octets of length - 259. Example: 10 bytes with _b 0x84 give 0x86 then 7.

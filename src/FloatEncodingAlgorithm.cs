@@ -15,7 +15,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Example: 8 octets give 2 floats; 6 octets throw EncodingAlgorithmException.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			if (octetLength % FLOAT_SIZE != 0)
 			{
@@ -35,7 +35,7 @@ namespace Sysalin.FastInfoset
 		public override Object decodeFromBytes(byte[] b, int start, int length)
 		{
 			// The length check runs before any byte is read.
-			float[] fdata = new float[getPrimtiveLengthFromOctetLength(length)];
+			float[] fdata = new float[getPrimitiveLengthFromOctetLength(length)];
 			decodeFromBytesToFloatArray(fdata, 0, b, start, length);
 			
 			return fdata;
@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport floatList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new FloatWordListener(s, start, floatList, this));
+			matchWhiteSpaceDelimitedWords(s, new FloatWordListener(s, start, floatList, this));
 			
 			return generateArrayFromList(floatList);
 		}

@@ -13,7 +13,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Each octet is one byte of the data, so the lengths are equal.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			return octetLength;
 		}

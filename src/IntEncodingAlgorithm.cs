@@ -14,7 +14,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Example: 12 octets give 3 ints; 10 octets throw EncodingAlgorithmException.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			if (octetLength % 4 != 0)
 			{
@@ -35,7 +35,7 @@ namespace Sysalin.FastInfoset
         {
             // The length check runs before any byte is read, so a bad length throws without
             // partial output.
-            int[] idata = new int[getPrimtiveLengthFromOctetLength(length)];
+            int[] idata = new int[getPrimitiveLengthFromOctetLength(length)];
             decodeFromBytesToIntArray(idata, 0, b, start, length);
 
             return idata;
@@ -65,7 +65,7 @@ namespace Sysalin.FastInfoset
             System.String s = new System.String(ch, start, length);
             SupportClass.ListCollectionSupport integerList = new SupportClass.ListCollectionSupport();
 
-            matchWhiteSpaceDelimnatedWords(s, new IntWordListener(s, start, integerList, this));
+            matchWhiteSpaceDelimitedWords(s, new IntWordListener(s, start, integerList, this));
 
             return generateArrayFromList(integerList);
         }

@@ -15,7 +15,7 @@ namespace Sysalin.FastInfoset
 		/// <summary>
 		/// Example: 16 octets give 2 longs; 12 octets throw EncodingAlgorithmException.
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			if (octetLength % LONG_SIZE != 0)
 			{
@@ -36,7 +36,7 @@ namespace Sysalin.FastInfoset
 		{
 			// The length check is the virtual one, so a subclass's stricter rule applies here too,
 			// and it runs before any byte is read.
-			long[] ldata = new long[getPrimtiveLengthFromOctetLength(length)];
+			long[] ldata = new long[getPrimitiveLengthFromOctetLength(length)];
 			decodeFromBytesToLongArray(ldata, 0, b, start, length);
 			
 			return ldata;
@@ -66,7 +66,7 @@ namespace Sysalin.FastInfoset
 			System.String s = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport longList = new SupportClass.ListCollectionSupport();
 			
-			matchWhiteSpaceDelimnatedWords(s, new LongWordListener(s, start, longList, this));
+			matchWhiteSpaceDelimitedWords(s, new LongWordListener(s, start, longList, this));
 			
 			return generateArrayFromList(longList);
 		}

@@ -17,9 +17,9 @@ namespace Sysalin.FastInfoset
         /// identifying and non-identifying tables and the character limit of the character chunk
         /// table.
         /// </summary>
-        internal const string IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PEOPERTY = "Sysalin.FastInfoset.ParserVocabulary.IdentifyingStringTable.maximumItems";
-        internal const string NON_IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PEOPERTY = "Sysalin.FastInfoset.ParserVocabulary.NonIdentifyingStringTable.maximumItems";
-        internal const string NON_IDENTIFYING_STRING_TABLE_MAXIMUM_CHARACTERS_PEOPERTY = "Sysalin.FastInfoset.ParserVocabulary.NonIdentifyingStringTable.maximumCharacters";
+        internal const string IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PROPERTY = "Sysalin.FastInfoset.ParserVocabulary.IdentifyingStringTable.maximumItems";
+        internal const string NON_IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PROPERTY = "Sysalin.FastInfoset.ParserVocabulary.NonIdentifyingStringTable.maximumItems";
+        internal const string NON_IDENTIFYING_STRING_TABLE_MAXIMUM_CHARACTERS_PROPERTY = "Sysalin.FastInfoset.ParserVocabulary.NonIdentifyingStringTable.maximumCharacters";
 
         /// <summary>
         /// Filled before the first instance is built; when a property is missing or not an integer
@@ -173,11 +173,11 @@ namespace Sysalin.FastInfoset
         static ParserVocabulary()
         {
             IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS =
-                    getIntegerValueFromProperty(IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PEOPERTY);
+                    getIntegerValueFromProperty(IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PROPERTY);
             NON_IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS =
-                    getIntegerValueFromProperty(NON_IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PEOPERTY);
+                    getIntegerValueFromProperty(NON_IDENTIFYING_STRING_TABLE_MAXIMUM_ITEMS_PROPERTY);
             NON_IDENTIFYING_STRING_TABLE_MAXIMUM_CHARACTERS =
-                    getIntegerValueFromProperty(NON_IDENTIFYING_STRING_TABLE_MAXIMUM_CHARACTERS_PEOPERTY);
+                    getIntegerValueFromProperty(NON_IDENTIFYING_STRING_TABLE_MAXIMUM_CHARACTERS_PROPERTY);
         }
     }
 }

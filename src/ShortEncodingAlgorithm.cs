@@ -9,7 +9,7 @@ namespace Sysalin.FastInfoset
 	
 	internal class ShortEncodingAlgorithm : IntegerEncodingAlgorithm
 	{
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			// An odd byte count would leave half a value, so it is rejected; e.g. 6 octets give 3
 			// shorts.
@@ -27,7 +27,7 @@ namespace Sysalin.FastInfoset
 		
 		public override System.Object decodeFromBytes(byte[] b, int start, int length)
 		{
-			short[] data = new short[getPrimtiveLengthFromOctetLength(length)];
+			short[] data = new short[getPrimitiveLengthFromOctetLength(length)];
 			decodeFromBytesToShortArray(data, 0, b, start, length);
 			return data;
 		}
@@ -53,7 +53,7 @@ namespace Sysalin.FastInfoset
 			// at ch[start].
 			System.String text = new System.String(ch, start, length);
 			SupportClass.ListCollectionSupport shortList = new SupportClass.ListCollectionSupport();
-			matchWhiteSpaceDelimnatedWords(text, new ShortWordListener(text, start, shortList, this));
+			matchWhiteSpaceDelimitedWords(text, new ShortWordListener(text, start, shortList, this));
 			return generateArrayFromList(shortList);
 		}
 		

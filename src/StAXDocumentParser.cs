@@ -146,12 +146,12 @@ namespace Sysalin.FastInfoset{
 				_piTarget = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
 				// Comments and processing instruction data are strings of the other-string table,
 				// as in the version string.
-				_piData = decodeVersion();
+				_piData = decodeOtherString();
 				return _eventType = XMLStreamConstants.PROCESSING_INSTRUCTION;
 			}
 			if (b == EncodingConstants.COMMENT)
 			{
-				_characters = decodeVersion().ToCharArray();
+				_characters = decodeOtherString().ToCharArray();
 				_charactersLength = _characters.Length;
 				return _eventType = XMLStreamConstants.COMMENT;
 			}
@@ -168,7 +168,7 @@ namespace Sysalin.FastInfoset{
 				for (b = read(); b == EncodingConstants.PROCESSING_INSTRUCTION; b = read())
 				{
 					decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
-					decodeVersion();
+					decodeOtherString();
 				}
 				if (b != EncodingConstants.TERMINATOR)
 				{
@@ -479,7 +479,7 @@ namespace Sysalin.FastInfoset{
 			return s.ToString();
 		}
 		
-		public EncodingAlgorithm getEcodingAlgorithm()
+		public EncodingAlgorithm getEncodingAlgorithm()
 		{
 			return _algorithm;
 		}
@@ -632,7 +632,7 @@ namespace Sysalin.FastInfoset{
 
 		public IContentReader<byte> ReadBase64()
 		{
-			EncodingAlgorithm e = _parser.getEcodingAlgorithm();
+			EncodingAlgorithm e = _parser.getEncodingAlgorithm();
 			// The test compares references against the built-in base64 instance, and a null
 			// algorithm means the content is already plain characters.
 			if (e == null || (object)e != (object)BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm)
@@ -658,7 +658,7 @@ namespace Sysalin.FastInfoset{
 		int _readingOffset;
 		BuiltInEncodingAlgorithm _ea;
 		byte[] _algorithmData;
-		int _algorithmDataLength;
+		int _algorithmDataEnd;
 		T[] _singleValueArray = new T[1];
 
 		public BuiltInAlgorithmContentReader()
@@ -671,7 +671,7 @@ namespace Sysalin.FastInfoset{
 			_readingOffset = offset;
 			_algorithmData = algorithmData;
 			// Kept as the end of the data in the array, as the index-based overloads take it.
-			_algorithmDataLength = offset + length;
+			_algorithmDataEnd = offset + length;
 		}
 
 		public T Read()
@@ -684,21 +684,21 @@ namespace Sysalin.FastInfoset{
 
 		public int ReadArray(T[] array, int index, int count)
 		{
-			if (_readingOffset < _algorithmDataLength)
+			if (_readingOffset < _algorithmDataEnd)
 			{
 				// _readingOffset is passed by ref so the decoder can carry it forward for the next
 				// call.
-				return _ea.decodeFromBytes(_algorithmData, ref _readingOffset, _algorithmDataLength, array, index, count);
+				return _ea.decodeFromBytes(_algorithmData, ref _readingOffset, _algorithmDataEnd, array, index, count);
 			}
 			return 0;
 		}
 
 		public T[] ReadArray()
 		{
-			if (_readingOffset < _algorithmDataLength)
+			if (_readingOffset < _algorithmDataEnd)
 			{
 				// This overload passes the offset by value, leaving _readingOffset where it is.
-				return (T[])_ea.decodeFromBytes(_algorithmData, _readingOffset, _algorithmDataLength - _readingOffset);
+				return (T[])_ea.decodeFromBytes(_algorithmData, _readingOffset, _algorithmDataEnd - _readingOffset);
 			}
 			return null;
 		}
@@ -731,7 +731,7 @@ namespace Sysalin.FastInfoset{
 		int _readingOffset;
 		BuiltInEncodingAlgorithm _ea;
 		char[] _text;
-		int _textLength;
+		int _textEnd;
 		T[] _singleValueArray = new T[1];
 
 		public BuiltInAlgorithmTextReader()
@@ -744,7 +744,7 @@ namespace Sysalin.FastInfoset{
 			_readingOffset = offset;
 			_text = text;
 			// Kept as the end of the text in the array, as the index-based overloads take it.
-			_textLength = offset + length;
+			_textEnd = offset + length;
 		}
 
 		public T Read()
@@ -755,18 +755,18 @@ namespace Sysalin.FastInfoset{
 
 		public int ReadArray(T[] array, int index, int count)
 		{
-			if (_readingOffset < _textLength)
+			if (_readingOffset < _textEnd)
 			{
-				return _ea.convertFromCharacters(_text, ref _readingOffset, _textLength, array, index, count);
+				return _ea.convertFromCharacters(_text, ref _readingOffset, _textEnd, array, index, count);
 			}
 			return 0;
 		}
 
 		public T[] ReadArray()
 		{
-			if (_readingOffset < _textLength)
+			if (_readingOffset < _textEnd)
 			{
-				return (T[])_ea.convertFromCharacters(_text, _readingOffset, _textLength - _readingOffset);
+				return (T[])_ea.convertFromCharacters(_text, _readingOffset, _textEnd - _readingOffset);
 			}
 			return null;
 		}
@@ -775,8 +775,8 @@ namespace Sysalin.FastInfoset{
 		{
 			// Returns the undecoded text from the reading offset to its end and then marks all of
 			// it as consumed.
-			string s = new string(_text, _readingOffset, _textLength - _readingOffset);
-			_readingOffset = _textLength;
+			string s = new string(_text, _readingOffset, _textEnd - _readingOffset);
+			_readingOffset = _textEnd;
 			
 			return s;
 		}

@@ -25,13 +25,13 @@ namespace Sysalin.FastInfoset
 		private long _lsb;
 
 
-		/// <summary> Get the length in number of primtives (long) of the
+		/// <summary> Get the length in number of primitives (long) of the
 		/// encoding from the value of the octet length.
 		/// <param name="octetLength">
 		/// The length in number of octets of the encoded value.</param>
 		/// <returns> The length in number of primitives of the encoding.</returns>
 		/// </summary>
-		public override int getPrimtiveLengthFromOctetLength(int octetLength)
+		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
 			// A UUID takes 16 octets but the result counts longs of 8 octets each: 32 octets give
 			// 4 longs, while 24 octets throw.
@@ -59,7 +59,7 @@ namespace Sysalin.FastInfoset
 			var s = new string(ch, start, length);
 			var list = new SupportClass.ListCollectionSupport();
 
-			matchWhiteSpaceDelimnatedWords(s, new UUIDWordListener(s, start, list, this));
+			matchWhiteSpaceDelimitedWords(s, new UUIDWordListener(s, start, list, this));
 
 			return generateArrayFromList(list);
 		}
