@@ -43,7 +43,7 @@ namespace Sysalin.FastInfoset
 			_size = 0;
 		}
 		
-		public BTreeIntMap():this(16)
+		public BTreeIntMap():this(DEFAULT_INITIAL_CAPACITY)
 		{
 		}
 		

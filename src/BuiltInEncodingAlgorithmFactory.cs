@@ -30,26 +30,27 @@ namespace Sysalin.FastInfoset
 
         static BuiltInEncodingAlgorithmFactory()
         {
-            table = new BuiltInEncodingAlgorithm[10];
-            // Lookup is by position, so the order of these assignments, not the field order above,
-            // fixes each algorithm's index; boolean comes at 5, after the three integer types.
-            table[0] =
+            table = new BuiltInEncodingAlgorithm[EncodingConstants.ENCODING_ALGORITHM_BUILTIN_END + 1];
+            // Lookup is by position, so each algorithm sits at its index from
+            // EncodingAlgorithmIndexes, not in the field order above; boolean comes at 5, after
+            // the three integer types.
+            table[EncodingAlgorithmIndexes.HEXADECIMAL] =
                     hexadecimalEncodingAlgorithm;
-            table[1] =
+            table[EncodingAlgorithmIndexes.BASE64] =
                     base64EncodingAlgorithm;
-            table[2] =
+            table[EncodingAlgorithmIndexes.SHORT] =
                     shortEncodingAlgorithm;
-            table[3] =
+            table[EncodingAlgorithmIndexes.INT] =
                     intEncodingAlgorithm;
-            table[4] =
+            table[EncodingAlgorithmIndexes.LONG] =
                     longEncodingAlgorithm;
-            table[5] =
+            table[EncodingAlgorithmIndexes.BOOLEAN] =
                     booleanEncodingAlgorithm;
-            table[6] =
+            table[EncodingAlgorithmIndexes.FLOAT] =
                     floatEncodingAlgorithm;
-            table[7] =
+            table[EncodingAlgorithmIndexes.DOUBLE] =
                     doubleEncodingAlgorithm;
-            table[8] =
+            table[EncodingAlgorithmIndexes.UUID] =
                     uuidEncodingAlgorithm;
         }
     }

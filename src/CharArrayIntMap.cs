@@ -44,14 +44,14 @@ namespace Sysalin.FastInfoset
 		/// <param name="initialCapacity">The initial capacity of the
 		/// hashtable.
 		/// </param>
-		public CharArrayIntMap(int initialCapacity):this(initialCapacity, 0.75f)
+		public CharArrayIntMap(int initialCapacity):this(initialCapacity, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		
 		/// <summary>Constructs a new, empty hashtable with a default capacity and load
 		/// factor, which is <code>0.75</code>.
 		/// </summary>
-		public CharArrayIntMap():this(16, 0.75f)
+		public CharArrayIntMap():this(DEFAULT_INITIAL_CAPACITY, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		

@@ -60,7 +60,7 @@ namespace Sysalin.FastInfoset
 			_charArray = new CharArray();
 		}
 		
-		public ContiguousCharArrayArray():this(10, ValueArray.MAXIMUM_CAPACITY, 512, MAXIMUM_CHARACTER_SIZE)
+		public ContiguousCharArrayArray():this(ValueArray.DEFAULT_CAPACITY, ValueArray.MAXIMUM_CAPACITY, INITIAL_CHARACTER_SIZE, MAXIMUM_CHARACTER_SIZE)
 		{
 		}
 		

@@ -261,7 +261,7 @@ namespace Sysalin.FastInfoset
 		public void  decodeDII()
 		{
 			int b = read();
-			if (b == 0x20)
+			if (b == EncodingConstants.DOCUMENT_INITIAL_VOCABULARY_FLAG)
 			{
 				decodeInitialVocabulary();
 			}
@@ -298,13 +298,13 @@ namespace Sysalin.FastInfoset
 			int b2 = read();
 			
 			// Check for External Vocabulary
-			if (b1 == 0x10 && b2 == 0x00)
+			if (b1 == EncodingConstants.INITIAL_VOCABULARY_EXTERNAL_VOCABULARY_FLAG && b2 == 0x00)
 			{
 				decodeExternalVocabularyURI();
 				return ;
 			}
 			
-			if ((b1 & 0x10) > 0)
+			if ((b1 & EncodingConstants.INITIAL_VOCABULARY_EXTERNAL_VOCABULARY_FLAG) > 0)
 			{
 				decodeExternalVocabularyURI();
 			}
@@ -312,73 +312,73 @@ namespace Sysalin.FastInfoset
 			// Check the existence of each table
 			
 			// Read restricted alphabets
-			if ((b1 & 0x08) > 0)
+			if ((b1 & EncodingConstants.INITIAL_VOCABULARY_RESTRICTED_ALPHABETS_FLAG) > 0)
 			{
 				decodeTableItems(_v.restrictedAlphabet);
 			}
 			
 			// Read encoding algorithms
-			if ((b1 & 0x04) > 0)
+			if ((b1 & EncodingConstants.INITIAL_VOCABULARY_ENCODING_ALGORITHMS_FLAG) > 0)
 			{
 				decodeTableItems(_v.encodingAlgorithm);
 			}
 			
 			// Read prefixes
-			if ((b1 & 0x02) > 0)
+			if ((b1 & EncodingConstants.INITIAL_VOCABULARY_PREFIXES_FLAG) > 0)
 			{
 				decodeTableItems(_v.prefix);
 			}
 			
 			// Read namespace names
-			if ((b1 & 0x01) > 0)
+			if ((b1 & EncodingConstants.INITIAL_VOCABULARY_NAMESPACE_NAMES_FLAG) > 0)
 			{
 				decodeTableItems(_v.namespaceName);
 			}
 			
 			// Read local names
-			if ((b2 & 0x80) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_LOCAL_NAMES_FLAG) > 0)
 			{
 				decodeTableItems(_v.localName);
 			}
 			
 			// Read other local names
-			if ((b2 & 0x40) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_OTHER_NCNAMES_FLAG) > 0)
 			{
 				decodeTableItems(_v.otherNCName);
 			}
 			
 			// Read other URIs
-			if ((b2 & 0x20) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_OTHER_URIS_FLAG) > 0)
 			{
 				decodeTableItems(_v.otherURI);
 			}
 			
 			// Read attribute value items
-			if ((b2 & 0x10) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_ATTRIBUTE_VALUES_FLAG) > 0)
 			{
 				decodeTableItems(_v.attributeValue);
 			}
 			
 			// Read character content chunks
-			if ((b2 & 0x08) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_CONTENT_CHARACTER_CHUNKS_FLAG) > 0)
 			{
 				decodeTableItems(_v.characterContentChunk);
 			}
 			
 			// Read other strings
-			if ((b2 & 0x04) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_OTHER_STRINGS_FLAG) > 0)
 			{
 				decodeTableItems(_v.otherString);
 			}
 			
 			// Read element names
-			if ((b2 & 0x02) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_ELEMENT_NAME_SURROGATES_FLAG) > 0)
 			{
 				decodeTableItems(_v.elementName, false);
 			}
 			
 			// Read attribute names
-			if ((b2 & 0x01) > 0)
+			if ((b2 & EncodingConstants.INITIAL_VOCABULARY_ATTRIBUTE_NAME_SURROGATES_FLAG) > 0)
 			{
 				decodeTableItems(_v.attributeName, true);
 			}
@@ -470,7 +470,7 @@ namespace Sysalin.FastInfoset
 				
 				System.String prefix = System.String.Empty;
 				int prefixIndex = - 1;
-				if ((b & 0x02) > 0)
+				if ((b & EncodingConstants.NAME_SURROGATE_PREFIX_FLAG) > 0)
 				{
 					prefixIndex = decodeIntegerIndexOnSecondBit();
 					prefix = _v.prefix.Get(prefixIndex);
@@ -478,7 +478,7 @@ namespace Sysalin.FastInfoset
 				
 				System.String namespaceName = System.String.Empty;
 				int namespaceNameIndex = - 1;
-				if ((b & 0x01) > 0)
+				if ((b & EncodingConstants.NAME_SURROGATE_NAME_FLAG) > 0)
 				{
 					namespaceNameIndex = decodeIntegerIndexOnSecondBit();
 					namespaceName = _v.namespaceName.Get(namespaceNameIndex);
@@ -495,7 +495,7 @@ namespace Sysalin.FastInfoset
 				QualifiedName q = new QualifiedName(prefix, namespaceName, localName, prefixIndex, namespaceNameIndex, localNameIndex, _charBuffer, _nameTable);
 				if (isAttribute)
 				{
-					q.createAttributeValues(256);
+					q.createAttributeValues(DuplicateAttributeVerifier.MAP_SIZE);
 				}
 				
 				array.Add(q);
@@ -528,16 +528,16 @@ namespace Sysalin.FastInfoset
 			}
 			
 			int b = read();
-			while ((b & 0xFC) == 0xC0)
+			while ((b & EncodingConstants.NOTATIONS_MASK) == EncodingConstants.NOTATIONS)
 			{
 				// Decode name
 				System.String name = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
 				
 				// Decode system identifier
-				System.String systemIdentifier = (b & 0x02) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
+				System.String systemIdentifier = (b & EncodingConstants.NOTATIONS_SYSTEM_IDENTIFIER_FLAG) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
 				
 				// Decode public identifier
-				System.String publicIdentifier = (b & 0x01) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
+				System.String publicIdentifier = (b & EncodingConstants.NOTATIONS_PUBLIC_IDENTIFIER_FLAG) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
 				
 				// Create and add notation
 				Notation notation = new Notation(name, systemIdentifier, publicIdentifier);
@@ -548,7 +548,7 @@ namespace Sysalin.FastInfoset
 			}
 			
 			// Verify information item ends correctly
-			if (b != 0xF0)
+			if (b != EncodingConstants.TERMINATOR)
 			{
 				throw new FastInfosetException(CommonResourceBundle.GetString("message_IIsNotTerminatedCorrectly"));
 			}
@@ -566,7 +566,7 @@ namespace Sysalin.FastInfoset
 			}
 			
 			int b = read();
-			while ((b & 0xFE) == 0xD0)
+			while ((b & EncodingConstants.UNPARSED_ENTITIES_MASK) == EncodingConstants.UNPARSED_ENTITIES)
 			{
 				// Decode name
 				System.String name = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
@@ -575,7 +575,7 @@ namespace Sysalin.FastInfoset
 				System.String systemIdentifier = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI);
 				
 				// Decode public identifier
-				System.String publicIdentifier = (b & 0x01) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
+				System.String publicIdentifier = (b & EncodingConstants.UNPARSED_ENTITIES_PUBLIC_IDENTIFIER_FLAG) > 0?decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherURI):System.String.Empty;
 				
 				// Decode notation name
 				System.String notationName = decodeIdentifyingNonEmptyStringOnFirstBit(_v.otherNCName);
@@ -589,7 +589,7 @@ namespace Sysalin.FastInfoset
 			}
 			
 			// Verify information item ends correctly
-			if (b != 0xF0)
+			if (b != EncodingConstants.TERMINATOR)
 			{
 				throw new FastInfosetException(CommonResourceBundle.GetString("message_unparsedEntities"));
 			}
@@ -641,7 +641,7 @@ namespace Sysalin.FastInfoset
 		/// </returns>
 		internal QualifiedName decodeEIIIndexMedium()
 		{
-			int index = (((_b & 0x07) << 8) | read()) + 0x20;
+			int index = (((_b & EncodingConstants.INTEGER_3RD_BIT_MEDIUM_MASK) << 8) | read()) + EncodingConstants.INTEGER_3RD_BIT_SMALL_LIMIT;
 			return _v.elementName._array[index];
 		}
 		
@@ -663,11 +663,11 @@ namespace Sysalin.FastInfoset
 			// then 524288+2048
 			if ((_b & 0x30) == 0x20)
 			{
-				index = (((_b & 0x07) << 16) | (read() << 8) | read()) + 0x820;
+				index = (((_b & EncodingConstants.INTEGER_3RD_BIT_LARGE_MASK) << 16) | (read() << 8) | read()) + EncodingConstants.INTEGER_3RD_BIT_MEDIUM_LIMIT;
 			}
 			else
 			{
-				index = (((read() & 0x0F) << 16) | (read() << 8) | read()) + 0x80820;
+				index = (((read() & EncodingConstants.INTEGER_3RD_BIT_LARGE_LARGE_MASK) << 16) | (read() << 8) | read()) + EncodingConstants.INTEGER_3RD_BIT_LARGE_LIMIT;
 			}
 			
 			return _v.elementName._array[index];
@@ -735,8 +735,8 @@ namespace Sysalin.FastInfoset
 				
 				case 0: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
-					_octetBufferLength = (b & 0x07) + 1;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
+					_octetBufferLength = (b & EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_MASK) + 1;
 					decodeUtf8StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -744,8 +744,8 @@ namespace Sysalin.FastInfoset
 				
 				case 1: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
-					_octetBufferLength = read() + 0x09;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -753,9 +753,9 @@ namespace Sysalin.FastInfoset
 				
 				case 2: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x109;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -763,8 +763,8 @@ namespace Sysalin.FastInfoset
 				
 				case 3: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
-					_octetBufferLength = (b & 0x07) + 1;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
+					_octetBufferLength = (b & EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_MASK) + 1;
 					decodeUtf16StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -772,17 +772,17 @@ namespace Sysalin.FastInfoset
 				
 				case 4: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
-					_octetBufferLength = read() + 0x09;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_LIMIT;
 					decodeUtf16StringAsCharBuffer();
 					return NISTRING_STRING;
 				
 				
 				case 5: 
 					// Strings
-					_addToTable = (b & 0x40) > 0;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
 					int utf16Length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = utf16Length + 0x109;
+					_octetBufferLength = utf16Length + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT;
 					decodeUtf16StringAsCharBuffer();
 					return NISTRING_STRING;
 				
@@ -790,7 +790,7 @@ namespace Sysalin.FastInfoset
 				
 				case 6: 
 					// Identifiers
-					_addToTable = (b & 0x40) > 0;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
 					_identifier = (b & 0x0F) << 4;
 					int b1 = read();
 					_identifier |= (b1 & 0xF0) >> 4;
@@ -805,7 +805,7 @@ namespace Sysalin.FastInfoset
 				
 				case 7: 
 					// Identifiers
-					_addToTable = (b & 0x40) > 0;
+					_addToTable = (b & EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG) > 0;
 					_identifier = (b & 0x0F) << 4;
 					int b2 = read();
 					_identifier |= (b2 & 0xF0) >> 4;
@@ -817,20 +817,20 @@ namespace Sysalin.FastInfoset
 				
 				case 8: 
 					// Integers
-					_integer = (b & 0x3F);
+					_integer = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return NISTRING_INDEX;
 				
 				
 				case 9: 
 					// Integers
-					_integer = ((b & 0x1F) << 8 | read()) + 0x40;
+					_integer = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return NISTRING_INDEX;
 				
 				
 				
 				case 10: 
 					// Integers
-					_integer = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_integer = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return NISTRING_INDEX;
 				
 				
@@ -866,14 +866,14 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 1: 
-					_octetBufferLength = read() + 0x09;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_LIMIT;
 					break;
 				
 				
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x109;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT;
 					break;
 				
 				
@@ -914,13 +914,13 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 2: 
-					_octetBufferLength = read() + 0x03;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_SMALL_LIMIT;
 					break;
 				
 				
 				case 3:  
 					_octetBufferLength = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength += 0x103;
+					_octetBufferLength += EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_MEDIUM_LIMIT;
 					break;
 				
 				}
@@ -958,7 +958,7 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 1: 
-					_octetBufferLength = read() + 0x41;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String mediumLiteral = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_identifier = table.Add(mediumLiteral) - 1;
@@ -967,7 +967,7 @@ namespace Sysalin.FastInfoset
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x141;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String largeLiteral = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_identifier = table.Add(largeLiteral) - 1;
@@ -975,17 +975,17 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 3: 
-					_identifier = (b & 0x3F);
+					_identifier = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return ((System.String) (table._array[_identifier]));
 				
 				
 				case 4: 
-					_identifier = ((b & 0x1F) << 8 | read()) + 0x40;
+					_identifier = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return ((System.String) (table._array[_identifier]));
 				
 				
 				case 5: 
-					_identifier = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_identifier = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return ((System.String) (table._array[_identifier]));
 				
 				
@@ -1048,7 +1048,7 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 1: 
-					_octetBufferLength = read() + 0x41;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String mediumPrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_prefixIndex = _v.prefix.Add(mediumPrefix);
@@ -1057,7 +1057,7 @@ namespace Sysalin.FastInfoset
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x141;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String largePrefix = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_prefixIndex = _v.prefix.Add(largePrefix);
@@ -1084,19 +1084,19 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 3: 
-					_prefixIndex = (b & 0x3F);
+					_prefixIndex = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return _v.prefix._array[_prefixIndex - 1];
 				
 				
 				
 				case 4: 
-					_prefixIndex = ((b & 0x1F) << 8 | read()) + 0x40;
+					_prefixIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return _v.prefix._array[_prefixIndex - 1];
 				
 				
 				
 				case 5: 
-					_prefixIndex = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_prefixIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return _v.prefix._array[_prefixIndex - 1];
 				
 				
@@ -1138,15 +1138,15 @@ namespace Sysalin.FastInfoset
 					}
 				
 				case 3: 
-					_prefixIndex = (b & 0x3F);
+					_prefixIndex = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return _v.prefix._array[_prefixIndex - 1];
 				
 				case 4: 
-					_prefixIndex = ((b & 0x1F) << 8 | read()) + 0x40;
+					_prefixIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return _v.prefix._array[_prefixIndex - 1];
 				
 				case 5: 
-					_prefixIndex = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_prefixIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return _v.prefix._array[_prefixIndex - 1];
 				}
 			
@@ -1203,7 +1203,7 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 1:  
-					_octetBufferLength = read() + 0x41;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String mediumNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_namespaceNameIndex = _v.namespaceName.Add(mediumNamespaceName);
@@ -1212,7 +1212,7 @@ namespace Sysalin.FastInfoset
 				
 				case 2:  
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x141;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
 					decodeUtf8StringAsCharBuffer();
 					System.String largeNamespaceName = _nameTable.Add(_charBuffer, 0, _charBufferLength);
 					_namespaceNameIndex = _v.namespaceName.Add(largeNamespaceName);
@@ -1235,19 +1235,19 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 3: 
-					_namespaceNameIndex = (b & 0x3F);
+					_namespaceNameIndex = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				
 				
 				
 				case 4: 
-					_namespaceNameIndex = ((b & 0x1F) << 8 | read()) + 0x40;
+					_namespaceNameIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				
 				
 				
 				case 5: 
-					_namespaceNameIndex = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_namespaceNameIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				
 				
@@ -1285,18 +1285,18 @@ namespace Sysalin.FastInfoset
 					}
 				
 				case 3: 
-					_namespaceNameIndex = (b & 0x3F);
+					_namespaceNameIndex = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				
 				
 				case 4: 
-					_namespaceNameIndex = ((b & 0x1F) << 8 | read()) + 0x40;
+					_namespaceNameIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				
 				
 				
 				case 5: 
-					_namespaceNameIndex = ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					_namespaceNameIndex = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 					return _v.namespaceName._array[_namespaceNameIndex - 1];
 				}
 			
@@ -1370,13 +1370,13 @@ namespace Sysalin.FastInfoset
 				
 				
 				case 1: 
-					_octetBufferLength = read() + 0x41;
+					_octetBufferLength = read() + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT;
 					break;
 				
 				
 				case 2: 
 					int length = (read() << 24) | (read() << 16) | (read() << 8) | read();
-					_octetBufferLength = length + 0x141;
+					_octetBufferLength = length + EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
 					break;
 				
 				
@@ -1403,13 +1403,13 @@ namespace Sysalin.FastInfoset
 			{
 				
 				case 3: 
-					return (b & 0x3F);
+					return (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
 				
 				case 4: 
-					return ((b & 0x1F) << 8 | read()) + 0x40;
+					return ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 				
 				case 5: 
-					return ((b & 0x0F) << 16 | (read() << 8) | read()) + 0x2040;
+					return ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 				
 				default:  
 					throw new FastInfosetException(CommonResourceBundle.GetString("message_decodingIndexOnSecondBit"));
@@ -1436,13 +1436,13 @@ namespace Sysalin.FastInfoset
 		/// <throws>  FastInfosetException if the state variable is incorrect </throws>
 		internal void  decodeRestrictedAlphabetAsCharBuffer()
 		{
-			if (_identifier <= 1)
+			if (_identifier <= EncodingConstants.RESTRICTED_ALPHABET_BUILTIN_END)
 			{
 				decodeFourBitAlphabetOctetsAsCharBuffer(BuiltInRestrictedAlphabets.table[_identifier]);
 			}
-			else if (_identifier >= 32)
+			else if (_identifier >= EncodingConstants.RESTRICTED_ALPHABET_APPLICATION_START)
 			{
-				CharArray ca = _v.restrictedAlphabet.Get(_identifier - 32);
+				CharArray ca = _v.restrictedAlphabet.Get(_identifier - EncodingConstants.RESTRICTED_ALPHABET_APPLICATION_START);
 				if (ca == null)
 				{
 					throw new FastInfosetException(CommonResourceBundle.GetString("message_alphabetNotPresent", new System.Object[]{_identifier}));

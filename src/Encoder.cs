@@ -190,13 +190,13 @@ namespace Sysalin.FastInfoset
 				// overrides UTF-8 default (if not specified in XML declaration)
 				_encodingStringsAsUtf8 = false;
 				_nonIdentifyingStringOnThirdBitCES = 0x84;
-				_nonIdentifyingStringOnFirstBitCES = 0x10;
+				_nonIdentifyingStringOnFirstBitCES = EncodingConstants.NISTRING_UTF_16_FLAG;
 			}
 			else
 			{
 				_encodingStringsAsUtf8 = true;
 				_nonIdentifyingStringOnThirdBitCES = 0x80;
-				_nonIdentifyingStringOnFirstBitCES = 0x00;
+				_nonIdentifyingStringOnFirstBitCES = EncodingConstants.NISTRING_UTF_8_FLAG;
 			}
 		}
 		
@@ -380,14 +380,14 @@ namespace Sysalin.FastInfoset
 			// the length on the second bit; a plain vocabulary writes the single octet 0.
 			if (_v.HasInitialVocabulary())
 			{
-				_b = 0x20;
+				_b = EncodingConstants.DOCUMENT_INITIAL_VOCABULARY_FLAG;
 				write(_b);
 				
 				SerializerVocabulary sv = _v.GetReadOnlyVocabulary();
 				
 				if (sv.HasExternalVocabulary())
 				{
-					_b = 0x10;
+					_b = EncodingConstants.INITIAL_VOCABULARY_EXTERNAL_VOCABULARY_FLAG;
 					write(_b);
 					
 					write(0);
@@ -401,10 +401,10 @@ namespace Sysalin.FastInfoset
 			}
 			else if (_v.HasExternalVocabulary())
 			{
-				_b = 0x20;
+				_b = EncodingConstants.DOCUMENT_INITIAL_VOCABULARY_FLAG;
 				write(_b);
 				
-				_b = 0x10;
+				_b = EncodingConstants.INITIAL_VOCABULARY_EXTERNAL_VOCABULARY_FLAG;
 				write(_b);
 				
 				write(0x00); //use 0
@@ -445,17 +445,17 @@ namespace Sysalin.FastInfoset
 			switch (_b)
 			{
 				
-				case 0xF0: 
-					_b = 0xFF;
+				case EncodingConstants.TERMINATOR: 
+					_b = EncodingConstants.DOUBLE_TERMINATOR;
 					break;
 				
-				case 0xFF: 
-					write(0xFF);
-					_b = 0xF0;
+				case EncodingConstants.DOUBLE_TERMINATOR: 
+					write(EncodingConstants.DOUBLE_TERMINATOR);
+					_b = EncodingConstants.TERMINATOR;
 					break;
 				
 				default: 
-					_b = 0xF0;
+					_b = EncodingConstants.TERMINATOR;
 					break;
 				
 			}
@@ -489,14 +489,14 @@ namespace Sysalin.FastInfoset
 		{
 			// Flag bits record what follows: 0x02 for a prefix and 0x01 for a URI, so with neither
 			// only the single octet 0xCC is written. Null and empty strings are treated alike.
-			_b = 0xCC;
+			_b = EncodingConstants.NAMESPACE_ATTRIBUTE;
 			if (prefix != null && prefix != System.String.Empty)
 			{
-				_b |= 0x02;
+				_b |= EncodingConstants.NAMESPACE_ATTRIBUTE_PREFIX_FLAG;
 			}
 			if (uri != null && uri != System.String.Empty)
 			{
-				_b |= 0x01;
+				_b |= EncodingConstants.NAMESPACE_ATTRIBUTE_NAME_FLAG;
 			}
 			write(_b);
 			
@@ -593,7 +593,7 @@ namespace Sysalin.FastInfoset
 				throw new FastInfosetException(CommonResourceBundle.GetString("message_restrictedAlphabetNotPresent"));
 			
 			// Offset for the number of reserved built in restricted alphabets
-			index += 32;
+			index += EncodingConstants.RESTRICTED_ALPHABET_APPLICATION_START;
 			
 			// The id, offset by 32, is split over two octets: its top two bits fill the low bits
 			// of this header and its low six bits the top of the next octet, beside the length.
@@ -621,7 +621,7 @@ namespace Sysalin.FastInfoset
 			// The target is an identifying name from otherNCName, the data a non-identifying
 			// string from otherString. data is dereferenced for its Length, so it must not be
 			// null, while an empty string reaches the 0xFF zero-length form.
-			write(0xE1);
+			write(EncodingConstants.PROCESSING_INSTRUCTION);
 			
 			encodeIdentifyingNonEmptyStringOnFirstBit(target, _v.otherNCName);
 			
@@ -645,7 +645,7 @@ namespace Sysalin.FastInfoset
 			// Comment text uses the otherString table just like processing-instruction data, so
 			// identical short comments and PI data share an index. The NoClone variant passes
 			// false as the map's clone argument.
-			write(0xE2);
+			write(EncodingConstants.COMMENT);
 			
 			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnFirstBit(ch, start, length, _v.otherString, addToTable, true);
@@ -664,7 +664,7 @@ namespace Sysalin.FastInfoset
 		/// </param>
 		internal void  encodeCommentNoClone(char[] ch, int start, int length)
 		{
-			write(0xE2);
+			write(EncodingConstants.COMMENT);
 			
 			bool addToTable = length < characterContentChunkSizeConstraint;
 			encodeNonIdentifyingStringOnFirstBit(ch, start, length, _v.otherString, addToTable, false);
@@ -767,16 +767,16 @@ namespace Sysalin.FastInfoset
 			
 			// Unlike the attribute form, this ORs into _b and keeps the caller's bits; 0x01 marks
 			// a namespace and 0x02 a prefix, which counts only when a namespace is present.
-			_b |= 0x3C;
+			_b |= EncodingConstants.ELEMENT_LITERAL_QNAME_FLAG;
 			if (nsURIIndex >= 0)
 			{
 				// Has namespace
-				_b |= 0x01;
+				_b |= EncodingConstants.LITERAL_QNAME_NAMESPACE_NAME_FLAG;
 				
 				if (nsPrefixIndex >= 0)
 				{
 					// Has prefix
-					_b |= 0x02;
+					_b |= EncodingConstants.LITERAL_QNAME_PREFIX_FLAG;
 				}
 			}
 			write(_b);
@@ -905,14 +905,14 @@ namespace Sysalin.FastInfoset
 			
 			// _b is set outright, dropping any caller bits; the namespace and prefix flags follow
 			// the given strings.
-			_b = 0x78;
+			_b = EncodingConstants.ATTRIBUTE_LITERAL_QNAME_FLAG;
 			if (namespaceURI != System.String.Empty && namespaceURI != null)
 			{
-				_b |= 0x01;
+				_b |= EncodingConstants.LITERAL_QNAME_NAMESPACE_NAME_FLAG;
 				
 				if (prefix != null && prefix != System.String.Empty)
 				{
-					_b |= 0x02;
+					_b |= EncodingConstants.LITERAL_QNAME_PREFIX_FLAG;
 				}
 			}
 			write(_b);
@@ -971,7 +971,7 @@ namespace Sysalin.FastInfoset
 				int index = map.obtainIndex(s);
 				if (index == - 1)
 				{
-					_b = 0x40 | _nonIdentifyingStringOnFirstBitCES;
+					_b = EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG | _nonIdentifyingStringOnFirstBitCES;
 					
 					encodeNonEmptyCharacterStringOnFifthBit(s);
 				}
@@ -1013,7 +1013,7 @@ namespace Sysalin.FastInfoset
 				int index = map.obtainIndex(buffer, 0, length, false);
 				if (index == - 1)
 				{
-					_b = 0x40 | _nonIdentifyingStringOnFirstBitCES;
+					_b = EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG | _nonIdentifyingStringOnFirstBitCES;
 					
 					encodeNonEmptyCharacterStringOnFifthBit(buffer, 0, length);
 				}
@@ -1046,7 +1046,7 @@ namespace Sysalin.FastInfoset
 				int index = map.obtainIndex(array, start, length, clone);
 				if (index == - 1)
 				{
-					_b = 0x40 | _nonIdentifyingStringOnFirstBitCES;
+					_b = EncodingConstants.NISTRING_ADD_TO_TABLE_FLAG | _nonIdentifyingStringOnFirstBitCES;
 					
 					encodeNonEmptyCharacterStringOnFifthBit(array, start, length);
 				}
@@ -1089,7 +1089,7 @@ namespace Sysalin.FastInfoset
 					throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_EncodingAlgorithmURI", new System.Object[]{URI}));
 				}
 				
-				id += 32;
+				id += EncodingConstants.ENCODING_ALGORITHM_APPLICATION_START;
 				
 				// A registered algorithm may serialize any object; without one only byte[] is
 				// accepted and copied as already encoded.
@@ -1115,58 +1115,58 @@ namespace Sysalin.FastInfoset
 				// The switch only takes the element count from the array type, which the built-in
 				// algorithm turns into an octet length; an array of the wrong type throws
 				// InvalidCastException, and a negative id falls to the default case.
-				if (id <= 9)
+				if (id <= EncodingConstants.ENCODING_ALGORITHM_BUILTIN_END)
 				{
 					int length = 0;
 					switch (id)
 					{
 						
-						case 0:  {
+						case EncodingAlgorithmIndexes.HEXADECIMAL:  {
 							length = ((System.Byte[]) data).Length;
 							break;
 						}
 						
-						case 1:  {
+						case EncodingAlgorithmIndexes.BASE64:  {
 							length = ((System.Byte[]) data).Length;
 							break;
 						}
 						
-						case 2:  {
+						case EncodingAlgorithmIndexes.SHORT:  {
 							length = ((System.Int16[]) data).Length;
 							break;
 						}
 						
-						case 3:  {
+						case EncodingAlgorithmIndexes.INT:  {
 							length = ((System.Int32[]) data).Length;
 							break;
 						}
 						
-						case 4:  {
+						case EncodingAlgorithmIndexes.LONG:  {
 							length = ((System.Int64[]) data).Length;
 							break;
 						}
 						
-						case 5:  {
+						case EncodingAlgorithmIndexes.BOOLEAN:  {
 							length = ((System.Boolean[]) data).Length;
 							break;
 						}
 						
-						case 6:  {
+						case EncodingAlgorithmIndexes.FLOAT:  {
 							length = ((System.Single[]) data).Length;
 							break;
 						}
 						
-						case 7:  {
+						case EncodingAlgorithmIndexes.DOUBLE:  {
 							length = ((System.Double[]) data).Length;
 							break;
 						}
 						
-						case 8:  {
+						case EncodingAlgorithmIndexes.UUID:  {
 							length = ((System.Int64[]) data).Length;
 							break;
 						}
 						
-						case 9:  {
+						case EncodingAlgorithmIndexes.CDATA:  {
 							throw new System.NotSupportedException(CommonResourceBundle.GetString("message_CDATA"));
 						}
 						
@@ -1178,7 +1178,7 @@ namespace Sysalin.FastInfoset
 					
 					encodeAIIBuiltInAlgorithmData(id, data, 0, length);
 				}
-				else if (id >= 32)
+				else if (id >= EncodingConstants.ENCODING_ALGORITHM_APPLICATION_START)
 				{
 					if ((data is byte[]))
 					{
@@ -1216,7 +1216,7 @@ namespace Sysalin.FastInfoset
 			// and its low four bits the top of _b, beside the length on the fifth bit. Example: id
 			// 33 (0x21) writes 0x32 and leaves _b at 0x10; five data bytes then give the length
 			// octet 0x14.
-			write(0x30 | ((id & 0xF0) >> 4));
+			write(EncodingConstants.NISTRING_ENCODING_ALGORITHM_FLAG | ((id & 0xF0) >> 4));
 			
 			// Write out the algorithm id
 			_b = (id & 0xF) << 4;
@@ -1241,7 +1241,7 @@ namespace Sysalin.FastInfoset
 		{
 			// Reset must come before encodeToOutputStream so the algorithm's output starts at
 			// offset 0 of _encodingBuffer; _encodingBufferIndex afterwards is its byte count.
-			write(0x30 | ((id & 0xF0) >> 4));
+			write(EncodingConstants.NISTRING_ENCODING_ALGORITHM_FLAG | ((id & 0xF0) >> 4));
 			
 			// Write out the algorithm id
 			_b = (id & 0xF) << 4;
@@ -1272,7 +1272,7 @@ namespace Sysalin.FastInfoset
 			// Data is encoded straight into _octetBuffer at the current index instead of through
 			// write, so ensureSize must first make room for octetLength more bytes, and the index
 			// is then advanced by hand.
-			write(0x30 | ((id & 0xF0) >> 4));
+			write(EncodingConstants.NISTRING_ENCODING_ALGORITHM_FLAG | ((id & 0xF0) >> 4));
 			
 			// Write out the algorithm id
 			_b = (id & 0xF) << 4;
@@ -1315,7 +1315,7 @@ namespace Sysalin.FastInfoset
 				int index = map.obtainIndex(array, start, length, clone);
 				if (index == - 1)
 				{
-					_b = 0x10 | _nonIdentifyingStringOnThirdBitCES;
+					_b = EncodingConstants.CHARACTER_CHUNK_ADD_TO_TABLE_FLAG | _nonIdentifyingStringOnThirdBitCES;
 					
 					encodeNonEmptyCharacterStringOnSeventhBit(array, start, length);
 				}
@@ -1356,7 +1356,7 @@ namespace Sysalin.FastInfoset
 					throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_EncodingAlgorithmURI", new System.Object[]{URI}));
 				}
 				
-				id += 32;
+				id += EncodingConstants.ENCODING_ALGORITHM_APPLICATION_START;
 				
 				EncodingAlgorithm ea = (EncodingAlgorithm) _registeredEncodingAlgorithms[URI];
 				if (ea != null)
@@ -1377,58 +1377,58 @@ namespace Sysalin.FastInfoset
 			}
 			else
 			{
-				if (id <= 9)
+				if (id <= EncodingConstants.ENCODING_ALGORITHM_BUILTIN_END)
 				{
 					int length = 0;
 					switch (id)
 					{
 						
-						case 0:  {
+						case EncodingAlgorithmIndexes.HEXADECIMAL:  {
 							length = ((System.Byte[]) data).Length;
 							break;
 						}
 						
-						case 1:  {
+						case EncodingAlgorithmIndexes.BASE64:  {
 							length = ((System.Byte[]) data).Length;
 							break;
 						}
 						
-						case 2:  {
+						case EncodingAlgorithmIndexes.SHORT:  {
 							length = ((System.Int16[]) data).Length;
 							break;
 						}
 						
-						case 3:  {
+						case EncodingAlgorithmIndexes.INT:  {
 							length = ((System.Int32[]) data).Length;
 							break;
 						}
 						
-						case 4:  {
+						case EncodingAlgorithmIndexes.LONG:  {
 							length = ((System.Int64[]) data).Length;
 							break;
 						}
 						
-						case 5:  {
+						case EncodingAlgorithmIndexes.BOOLEAN:  {
 							length = ((System.Boolean[]) data).Length;
 							break;
 						}
 						
-						case 6:  {
+						case EncodingAlgorithmIndexes.FLOAT:  {
 							length = ((System.Single[]) data).Length;
 							break;
 						}
 						
-						case 7:  {
+						case EncodingAlgorithmIndexes.DOUBLE:  {
 							length = ((System.Double[]) data).Length;
 							break;
 						}
 						
-						case 8:  {
+						case EncodingAlgorithmIndexes.UUID:  {
 							length = ((System.Int64[]) data).Length;
 							break;
 						}
 						
-						case 9:  {
+						case EncodingAlgorithmIndexes.CDATA:  {
 							throw new System.NotSupportedException(CommonResourceBundle.GetString("message_CDATA"));
 						}
 						
@@ -1440,7 +1440,7 @@ namespace Sysalin.FastInfoset
 					
 					encodeCIIBuiltInAlgorithmData(id, data, 0, length);
 				}
-				else if (id >= 32)
+				else if (id >= EncodingConstants.ENCODING_ALGORITHM_APPLICATION_START)
 				{
 					if ((data is byte[]))
 					{
@@ -1484,7 +1484,7 @@ namespace Sysalin.FastInfoset
 					throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_EncodingAlgorithmURI", new System.Object[]{URI}));
 				}
 				
-				id += 32;
+				id += EncodingConstants.ENCODING_ALGORITHM_APPLICATION_START;
 			}
 			
 			// When no algorithm instance available assume data is already encoded
@@ -1654,19 +1654,19 @@ namespace Sysalin.FastInfoset
 			// Three forms: 1 to 64 as one octet of length - 1 (10 gives 0x09); 65 to 320 as 0x40
 			// then length - 65 (100 gives 0x40, 0x23); from 321 on as 0x60 and four big-endian
 			// octets of length - 321.
-			if (length < 0x41)
+			if (length < EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT)
 			{
 				write(length - 1);
 			}
-			else if (length < 0x141)
+			else if (length < EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT)
 			{
-				write(0x40);
-				write(length - 65);
+				write(EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_FLAG);
+				write(length - EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_SMALL_LIMIT);
 			}
 			else
 			{
-				write(0x60);
-				length -= 321;
+				write(EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_LARGE_FLAG);
+				length -= EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
 				write(SupportClass.URShift(length, 24));
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
@@ -1720,19 +1720,19 @@ namespace Sysalin.FastInfoset
 			// The length shares its first octet with the caller's high bits in _b: 1 to 8 add
 			// length - 1 (5 with _b 0x40 gives 0x44); 9 to 264 add 0x8 then length - 9; beyond
 			// that add 0xC and four octets of length - 265. _b itself is left unchanged.
-			if (length < 0x9)
+			if (length < EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_LIMIT)
 			{
 				write(_b | (length - 1));
 			}
-			else if (length < 0x109)
+			else if (length < EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT)
 			{
-				write(_b | 0x8);
-				write(length - 9);
+				write(_b | EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_FLAG);
+				write(length - EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_SMALL_LIMIT);
 			}
 			else
 			{
-				write(_b | 0xC);
-				length -= 265;
+				write(_b | EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_LARGE_FLAG);
+				length -= EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT;
 				write(SupportClass.URShift(length, 24));
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
@@ -1911,19 +1911,19 @@ namespace Sysalin.FastInfoset
 		{
 			// 1 or 2 add length - 1 to _b; 3 to 258 add 0x2 then length - 3; beyond that add 0x3
 			// and four octets of length - 259. Example: 10 bytes with _b 0x84 give 0x86 then 7.
-			if (length < 0x3)
+			if (length < EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_SMALL_LIMIT)
 			{
 				write(_b | (length - 1));
 			}
-			else if (length < 0x103)
+			else if (length < EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_MEDIUM_LIMIT)
 			{
-				write(_b | 0x2);
-				write(length - 3);
+				write(_b | EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_MEDIUM_FLAG);
+				write(length - EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_SMALL_LIMIT);
 			}
 			else
 			{
-				write(_b | 0x3);
-				length -= 259;
+				write(_b | EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_LARGE_FLAG);
+				length -= EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_MEDIUM_LIMIT;
 				write(SupportClass.URShift(length, 24));
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
@@ -1944,20 +1944,20 @@ namespace Sysalin.FastInfoset
 			// two octets starting at 0xC0; larger values subtract 0x2040 and use three octets
 			// starting at 0xE0. Example: 100 becomes 36, written 0xC0 then 0x24. _b is set afresh,
 			// so earlier high bits are not kept.
-			if (i < 0x40)
+			if (i < EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT)
 			{
 				write(0x80 | i);
 			}
-			else if (i < 0x2040)
+			else if (i < EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT)
 			{
-				i -= 0x40;
+				i -= EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
 				_b = 0xC0 | (i >> 8);
 				write(_b);
 				write(i & 0xFF);
 			}
 			else
 			{
-				i -= 0x2040;
+				i -= EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
 				_b = 0xE0 | (i >> 16);
 				write(_b);
 				write((i >> 8) & 0xFF);
@@ -1976,21 +1976,21 @@ namespace Sysalin.FastInfoset
 		{
 			// Same ranges as the first-bit-one form with leading bits 0x00, 0x40 and 0x60, so 5 is
 			// the single octet 0x05 and 100 is 0x40 then 0x24.
-			if (i < 0x40)
+			if (i < EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT)
 			{
 				write(i);
 			}
-			else if (i < 0x2040)
+			else if (i < EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT)
 			{
-				i -= 0x40;
-				_b = 0x40 | (i >> 8);
+				i -= EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
+				_b = EncodingConstants.INTEGER_2ND_BIT_MEDIUM_FLAG | (i >> 8);
 				write(_b);
 				write(i & 0xFF);
 			}
 			else
 			{
-				i -= 0x2040;
-				_b = 0x60 | (i >> 16);
+				i -= EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
+				_b = EncodingConstants.INTEGER_2ND_BIT_LARGE_FLAG | (i >> 16);
 				write(_b);
 				write((i >> 8) & 0xFF);
 				write(i & 0xFF);
@@ -2009,29 +2009,29 @@ namespace Sysalin.FastInfoset
 			// under 0x820 subtract 0x20 and add 0x20 plus the top bits (100 becomes 68, giving _b
 			// | 0x20 then 0x44); under 0x80820 subtract 0x820, add 0x28 and write two more octets;
 			// otherwise add 0x30 and write three.
-			if (i < 0x20)
+			if (i < EncodingConstants.INTEGER_3RD_BIT_SMALL_LIMIT)
 			{
 				write(_b | i);
 			}
-			else if (i < 0x820)
+			else if (i < EncodingConstants.INTEGER_3RD_BIT_MEDIUM_LIMIT)
 			{
-				i -= 0x20;
-				_b |= 0x20 | (i >> 8);
+				i -= EncodingConstants.INTEGER_3RD_BIT_SMALL_LIMIT;
+				_b |= EncodingConstants.INTEGER_3RD_BIT_MEDIUM_FLAG | (i >> 8);
 				write(_b);
 				write(i & 0xFF);
 			}
-			else if (i < 0x80820)
+			else if (i < EncodingConstants.INTEGER_3RD_BIT_LARGE_LIMIT)
 			{
-				i -= 0x820;
-				_b |= 0x28 | (i >> 16);
+				i -= EncodingConstants.INTEGER_3RD_BIT_MEDIUM_LIMIT;
+				_b |= EncodingConstants.INTEGER_3RD_BIT_LARGE_FLAG | (i >> 16);
 				write(_b);
 				write((i >> 8) & 0xFF);
 				write(i & 0xFF);
 			}
 			else
 			{
-				i -= 0x80820;
-				_b |= 0x30;
+				i -= EncodingConstants.INTEGER_3RD_BIT_LARGE_LIMIT;
+				_b |= EncodingConstants.INTEGER_3RD_BIT_LARGE_LARGE_FLAG;
 				write(_b);
 				write(i >> 16);
 				write((i >> 8) & 0xFF);
@@ -2049,29 +2049,29 @@ namespace Sysalin.FastInfoset
 		{
 			// Same scheme one bit further right: bounds 0x10, 0x410 and 0x40410 with flags 0x10,
 			// 0x14 and 0x18; e.g. 20 becomes 4, written as _b | 0x10 then 4.
-			if (i < 0x10)
+			if (i < EncodingConstants.INTEGER_4TH_BIT_SMALL_LIMIT)
 			{
 				write(_b | i);
 			}
-			else if (i < 0x410)
+			else if (i < EncodingConstants.INTEGER_4TH_BIT_MEDIUM_LIMIT)
 			{
-				i -= 0x10;
-				_b |= 0x10 | (i >> 8);
+				i -= EncodingConstants.INTEGER_4TH_BIT_SMALL_LIMIT;
+				_b |= EncodingConstants.INTEGER_4TH_BIT_MEDIUM_FLAG | (i >> 8);
 				write(_b);
 				write(i & 0xFF);
 			}
-			else if (i < 0x40410)
+			else if (i < EncodingConstants.INTEGER_4TH_BIT_LARGE_LIMIT)
 			{
-				i -= 0x410;
-				_b |= 0x14 | (i >> 16);
+				i -= EncodingConstants.INTEGER_4TH_BIT_MEDIUM_LIMIT;
+				_b |= EncodingConstants.INTEGER_4TH_BIT_LARGE_FLAG | (i >> 16);
 				write(_b);
 				write((i >> 8) & 0xFF);
 				write(i & 0xFF);
 			}
 			else
 			{
-				i -= 0x040410;
-				_b |= 0x18;
+				i -= EncodingConstants.INTEGER_4TH_BIT_LARGE_LIMIT;
+				_b |= EncodingConstants.INTEGER_4TH_BIT_LARGE_LARGE_FLAG;
 				write(_b);
 				write(i >> 16);
 				write((i >> 8) & 0xFF);
@@ -2126,19 +2126,19 @@ namespace Sysalin.FastInfoset
 			// the flag bits ORed into b for the medium and long forms. Example: {9, 265, 0x8, 0xC}
 			// yields the same bytes as encodeNonZeroOctetStringLengthOnFifthBit with _b equal to
 			// b.
-			if (length < constants[0])
+			if (length < constants[EncodingConstants.OCTET_STRING_LENGTH_SMALL_LIMIT])
 			{
 				write(b | (length - 1));
 			}
-			else if (length < constants[1])
+			else if (length < constants[EncodingConstants.OCTET_STRING_LENGTH_MEDIUM_LIMIT])
 			{
-				write(b | constants[2]);
-				write(length - constants[0]);
+				write(b | constants[EncodingConstants.OCTET_STRING_LENGTH_MEDIUM_FLAG]);
+				write(length - constants[EncodingConstants.OCTET_STRING_LENGTH_SMALL_LIMIT]);
 			}
 			else
 			{
-				write(b | constants[3]);
-				length -= constants[1];
+				write(b | constants[EncodingConstants.OCTET_STRING_LENGTH_LARGE_FLAG]);
+				length -= constants[EncodingConstants.OCTET_STRING_LENGTH_MEDIUM_LIMIT];
 				write(SupportClass.URShift(length, 24));
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
@@ -2161,34 +2161,34 @@ namespace Sysalin.FastInfoset
 			// constants[0] to [2] bound the one-, two- and three-octet forms and [3] to [5] are
 			// their flag bits; the four-octet form is capped at 0x100000 whatever the constants
 			// say, and anything at or above it throws IOException.
-			if (i < constants[0])
+			if (i < constants[EncodingConstants.INTEGER_SMALL_LIMIT])
 			{
 				write(b | i);
 			}
-			else if (i < constants[1])
+			else if (i < constants[EncodingConstants.INTEGER_MEDIUM_LIMIT])
 			{
-				i -= constants[0];
-				write(b | constants[3] | (i >> 8));
+				i -= constants[EncodingConstants.INTEGER_SMALL_LIMIT];
+				write(b | constants[EncodingConstants.INTEGER_MEDIUM_FLAG] | (i >> 8));
 				write(i & 0xFF);
 			}
-			else if (i < constants[2])
+			else if (i < constants[EncodingConstants.INTEGER_LARGE_LIMIT])
 			{
-				i -= constants[1];
-				write(b | constants[4] | (i >> 16));
+				i -= constants[EncodingConstants.INTEGER_MEDIUM_LIMIT];
+				write(b | constants[EncodingConstants.INTEGER_LARGE_FLAG] | (i >> 16));
 				write((i >> 8) & 0xFF);
 				write(i & 0xFF);
 			}
-			else if (i < 0x100000)
+			else if (i < EncodingConstants.INTEGER_MAXIMUM_SIZE)
 			{
-				write(b | constants[5]);
-				i -= constants[2];
+				write(b | constants[EncodingConstants.INTEGER_LARGE_LARGE_FLAG]);
+				i -= constants[EncodingConstants.INTEGER_LARGE_LIMIT];
 				write(i >> 16);
 				write((i >> 8) & 0xFF);
 				write(i & 0xFF);
 			}
 			else
 			{
-				throw new System.IO.IOException(CommonResourceBundle.GetString("message_integerMaxSize", new System.Object[]{0x100000}));
+				throw new System.IO.IOException(CommonResourceBundle.GetString("message_integerMaxSize", new System.Object[]{EncodingConstants.INTEGER_MAXIMUM_SIZE}));
 			}
 		}
 		

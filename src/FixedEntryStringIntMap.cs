@@ -28,12 +28,12 @@ namespace Sysalin.FastInfoset
             }
         }
 
-		public FixedEntryStringIntMap(string fixedEntry, int initialCapacity):this(fixedEntry, initialCapacity, 0.75f)
+		public FixedEntryStringIntMap(string fixedEntry, int initialCapacity):this(fixedEntry, initialCapacity, DEFAULT_LOAD_FACTOR)
 		{
 		}
 
         public FixedEntryStringIntMap(string fixedEntry)
-            : this(fixedEntry, 16, 0.75f)
+            : this(fixedEntry, DEFAULT_INITIAL_CAPACITY, DEFAULT_LOAD_FACTOR)
         {
         }
 		

@@ -16,11 +16,11 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		public override int getPrimitiveLengthFromOctetLength(int octetLength)
 		{
-			if (octetLength % 4 != 0)
+			if (octetLength % INT_SIZE != 0)
 			{
-				throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_lengthNotMultipleOfInt", new Object[] { 4 }));
+				throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_lengthNotMultipleOfInt", new Object[] { INT_SIZE }));
 			}
-			return octetLength / 4;
+			return octetLength / INT_SIZE;
 		}
 		
 		/// <summary>
@@ -28,7 +28,7 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		public override int getOctetLengthFromPrimitiveLength(int primitiveLength)
 		{
-			return primitiveLength * 4;
+			return primitiveLength * INT_SIZE;
 		}
 
         public override Object decodeFromBytes(byte[] b, int start, int length)
@@ -123,7 +123,7 @@ namespace Sysalin.FastInfoset
         {
             // Only whole groups of four octets are decoded; idata must have room from istart.
             // Example: bytes 00 00 01 02 give 258.
-            int iLength = length / 4;
+            int iLength = length / INT_SIZE;
             for (int i = 0; i < iLength; i++)
             {
                 // The first byte of each group lands in the highest eight bits.
@@ -137,7 +137,7 @@ namespace Sysalin.FastInfoset
         public int[] decodeFromInputStreamToIntArray(System.IO.Stream s)
         {
             SupportClass.ListCollectionSupport integerList = new SupportClass.ListCollectionSupport();
-            byte[] b = new byte[4];
+            byte[] b = new byte[INT_SIZE];
 
             int n;
             // Loops until ReadInput returns -1 at the start of a value.
@@ -145,9 +145,9 @@ namespace Sysalin.FastInfoset
             {
                 // Tops up a short read; the end of the stream in the middle of a value throws
                 // EndOfStreamException, so the stream length must be a multiple of four.
-                while (n != 4)
+                while (n != INT_SIZE)
                 {
-                    int m = SupportClass.ReadInput(s, b, n, 4 - n);
+                    int m = SupportClass.ReadInput(s, b, n, INT_SIZE - n);
                     if (m == -1)
                     {
                         throw new System.IO.EndOfStreamException();

@@ -48,7 +48,7 @@ namespace Sysalin.FastInfoset
 		/// <param name="initialCapacity">The initial capacity of the
 		/// hashtable.
 		/// </param>
-		public LocalNameQualifiedNamesMap(int initialCapacity):this(initialCapacity, 0.75f)
+		public LocalNameQualifiedNamesMap(int initialCapacity):this(initialCapacity, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		
@@ -56,7 +56,7 @@ namespace Sysalin.FastInfoset
 		/// factor, which is <code>0.75</code>.
 		/// 
 		/// </summary>
-		public LocalNameQualifiedNamesMap():this(16, 0.75f)
+		public LocalNameQualifiedNamesMap():this(DEFAULT_INITIAL_CAPACITY, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		

@@ -13,16 +13,16 @@ namespace Sysalin.FastInfoset
 		{
 			// An odd byte count would leave half a value, so it is rejected; e.g. 6 octets give 3
 			// shorts.
-			if ((octetLength % 2) != 0)
+			if ((octetLength % SHORT_SIZE) != 0)
 			{
-				throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_lengthNotMultipleOfShort", new System.Object[]{2}));
+				throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_lengthNotMultipleOfShort", new System.Object[]{SHORT_SIZE}));
 			}
-			return octetLength / 2;
+			return octetLength / SHORT_SIZE;
 		}
 		
 		public override int getOctetLengthFromPrimitiveLength(int primitiveLength)
 		{
-			return primitiveLength * 2;
+			return primitiveLength * SHORT_SIZE;
 		}
 		
 		public override System.Object decodeFromBytes(byte[] b, int start, int length)
@@ -68,7 +68,7 @@ namespace Sysalin.FastInfoset
 		
 		public void  decodeFromBytesToShortArray(short[] sdata, int istart, byte[] b, int start, int length)
 		{
-			int ilength = length / 2;
+			int ilength = length / SHORT_SIZE;
 			for (int i = 0; i < ilength; i++)
 			{
 				// C# evaluates left to right, so the first byte read is the high one: 0x01 0x02

@@ -241,7 +241,7 @@ namespace Sysalin.FastInfoset{
 			}
 			else if (i >= EncodingConstants.ELEMENT_LITERAL_QNAME_FLAG)
 			{
-				_qualifiedName = decodeLiteralQualifiedName(i & 0x03);
+				_qualifiedName = decodeLiteralQualifiedName(i & EncodingConstants.LITERAL_QNAME_PREFIX_NAMESPACE_NAME_MASK);
 				_elementNameTable.Add(_qualifiedName);
 			}
 			else
@@ -267,8 +267,8 @@ namespace Sysalin.FastInfoset{
 			int b;
 			while (((b = read()) & EncodingConstants.NAMESPACE_ATTRIBUTE_MASK) == EncodingConstants.NAMESPACE_ATTRIBUTE)
 			{
-				System.String prefix = ((b & 0x02) > 0)?decodeIdentifyingNonEmptyStringOnFirstBitAsPrefix((b & 0x01) > 0):System.String.Empty;
-				System.String uri = ((b & 0x01) > 0)?decodeIdentifyingNonEmptyStringOnFirstBitAsNamespaceName((b & 0x02) > 0):System.String.Empty;
+				System.String prefix = ((b & EncodingConstants.NAMESPACE_ATTRIBUTE_PREFIX_FLAG) > 0)?decodeIdentifyingNonEmptyStringOnFirstBitAsPrefix((b & EncodingConstants.NAMESPACE_ATTRIBUTE_NAME_FLAG) > 0):System.String.Empty;
+				System.String uri = ((b & EncodingConstants.NAMESPACE_ATTRIBUTE_NAME_FLAG) > 0)?decodeIdentifyingNonEmptyStringOnFirstBitAsNamespaceName((b & EncodingConstants.NAMESPACE_ATTRIBUTE_PREFIX_FLAG) > 0):System.String.Empty;
 				_nsContext.AddNamespace(prefix, uri);
 				_attributes.Add(new AttributeItem((prefix.Length == 0)?DEFAULT_NAMESPACE_DECLARATION:new QualifiedName(EncodingConstants.XMLNS_NAMESPACE_PREFIX, EncodingConstants.XMLNS_NAMESPACE_NAME, prefix), uri));
 			}
@@ -294,15 +294,15 @@ namespace Sysalin.FastInfoset{
 				}
 				else if (b < 0x60)
 				{
-					name = _attributeNameTable._array[((b & 0x1F) << 8 | read()) + 0x40];
+					name = _attributeNameTable._array[((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT];
 				}
 				else if (b < 0x70)
 				{
-					name = _attributeNameTable._array[((b & 0x0F) << 16 | read() << 8 | read()) + 0x2040];
+					name = _attributeNameTable._array[((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | read() << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT];
 				}
 				else if ((b & 0xFC) == EncodingConstants.ATTRIBUTE_LITERAL_QNAME_FLAG)
 				{
-					name = decodeLiteralQualifiedName(b & 0x03);
+					name = decodeLiteralQualifiedName(b & EncodingConstants.LITERAL_QNAME_PREFIX_NAMESPACE_NAME_MASK);
 					name.createAttributeValues(DuplicateAttributeVerifier.MAP_SIZE);
 					_attributeNameTable.Add(name);
 				}
@@ -368,19 +368,19 @@ namespace Sysalin.FastInfoset{
 				int index;
 				if (b < 0xB0)
 				{
-					index = b & 0x0F;
+					index = b & EncodingConstants.INTEGER_4TH_BIT_SMALL_MASK;
 				}
 				else if (b < 0xB4)
 				{
-					index = ((b & 0x03) << 8 | read()) + 0x10;
+					index = ((b & EncodingConstants.INTEGER_4TH_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_4TH_BIT_SMALL_LIMIT;
 				}
 				else if (b < 0xB8)
 				{
-					index = ((b & 0x03) << 16 | read() << 8 | read()) + 0x410;
+					index = ((b & EncodingConstants.INTEGER_4TH_BIT_LARGE_MASK) << 16 | read() << 8 | read()) + EncodingConstants.INTEGER_4TH_BIT_MEDIUM_LIMIT;
 				}
 				else
 				{
-					index = (read() << 16 | read() << 8 | read()) + 0x40410;
+					index = (read() << 16 | read() << 8 | read()) + EncodingConstants.INTEGER_4TH_BIT_LARGE_LIMIT;
 				}
 				CharArray ca = _characterContentChunkTable.Get(index);
 				setCharacters(ca.ch, ca.start, ca.length_Renamed_Field);

@@ -791,7 +791,7 @@ namespace Sysalin.FastInfoset
 
                 // Algorithm index 1 is the slot holding base64EncodingAlgorithm in
                 // BuiltInEncodingAlgorithmFactory.table.
-                encodeCIIOctetAlgorithmData(1, b, start, len);
+                encodeCIIOctetAlgorithmData(EncodingAlgorithmIndexes.BASE64, b, start, len);
             }
             catch (System.IO.IOException e)
             {
@@ -813,7 +813,7 @@ namespace Sysalin.FastInfoset
                 encodeTerminationAndCurrentElement(true);
 
                 // Index 0 is the slot holding hexadecimalEncodingAlgorithm in that table.
-                encodeCIIOctetAlgorithmData(0, b, start, len);
+                encodeCIIOctetAlgorithmData(EncodingAlgorithmIndexes.HEXADECIMAL, b, start, len);
             }
             catch (System.IO.IOException e)
             {
@@ -941,15 +941,15 @@ namespace Sysalin.FastInfoset
 
                     if (_attributesArrayIndex > 0)
                     {
-                        // The value 64 is set only when at least one attribute is buffered.
-                        _b |= 64;
+                        // The attribute flag is set only when at least one attribute is buffered.
+                        _b |= EncodingConstants.ELEMENT_ATTRIBUTE_FLAG;
                     }
                     if (_namespacesArrayIndex > 0)
                     {
-                        // When declarations exist they go first: a byte built from _b and 56, then
-                        // each pair, then 240, and _b is cleared before the element name is
+                        // When declarations exist they go first: a byte built from _b and the namespaces
+                        // flag, then each pair, then the terminator, and _b is cleared before the element name is
                         // encoded.
-                        write((int)(_b | 56));
+                        write((int)(_b | EncodingConstants.ELEMENT_NAMESPACES_FLAG));
                         // C# evaluates arguments left to right, so the two increments read prefix
                         // and then URI of each pair.
                         for (int i = 0; i < _namespacesArrayIndex; /*i inc twice*/)
@@ -960,7 +960,7 @@ namespace Sysalin.FastInfoset
                         // Emptying the declaration buffer here keeps these declarations from being
                         // written again with the next element.
                         _namespacesArrayIndex = 0;
-                        write(240);
+                        write(EncodingConstants.TERMINATOR);
                         _b = 0;
                     }
 
@@ -997,7 +997,7 @@ namespace Sysalin.FastInfoset
                         }
 
                         // special case, so do here
-                        _b = 240;
+                        _b = EncodingConstants.TERMINATOR;
 
                         _terminate = true;
                     }

@@ -20,7 +20,7 @@ namespace Sysalin.FastInfoset
 			_maximumCapacity = maximumCapacity;
 		}
 
-		public StringArray():this(10, ValueArray.MAXIMUM_CAPACITY)
+		public StringArray():this(ValueArray.DEFAULT_CAPACITY, ValueArray.MAXIMUM_CAPACITY)
 		{
 		}
 

@@ -41,11 +41,11 @@ namespace Sysalin.FastInfoset
 			_table = new Entry[_capacity];
 		}
 		
-		public StringIntMap(int initialCapacity):this(initialCapacity, 0.75f)
+		public StringIntMap(int initialCapacity):this(initialCapacity, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		
-		public StringIntMap():this(16, 0.75f)
+		public StringIntMap():this(DEFAULT_INITIAL_CAPACITY, DEFAULT_LOAD_FACTOR)
 		{
 		}
 		

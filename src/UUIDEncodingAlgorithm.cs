@@ -39,7 +39,7 @@ namespace Sysalin.FastInfoset
 			{
 				throw new EncodingAlgorithmException(CommonResourceBundle.GetString("message_lengthNotMultipleOfUUID", new object[]{16}));
 			}
-			return octetLength / 8;
+			return octetLength / LONG_SIZE;
 		}
 
 

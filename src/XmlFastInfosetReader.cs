@@ -20,23 +20,23 @@ namespace Sysalin.FastInfoset
     public class XmlFastInfosetReader : XmlReader
     {
         // parser events
-        private const int START_ELEMENT = 0;
+        private const int START_ELEMENT = XMLStreamConstants.START_ELEMENT;
         /// <summary>
         /// These codes double as indexes into _eventNodeTypeMap and must match the event codes the
         /// parser returns from next and holds in _eventType, so renumbering any of them breaks the
         /// mapping in RefreshReaderState.
         /// </summary>
-        private const int END_ELEMENT = 1;
-        private const int PROCESSING_INSTRUCTION = 2;
-        private const int CHARACTERS = 3;
-        private const int COMMENT = 4;
-        private const int START_DOCUMENT = 5;
-        private const int END_DOCUMENT = 6;
-        private const int ENTITY_REFERENCE = 7;
-        private const int ATTRIBUTE = 8;
-        private const int DTD = 9;
-        private const int CDATA = 10;
-        private const int SPACE = 11;
+        private const int END_ELEMENT = XMLStreamConstants.END_ELEMENT;
+        private const int PROCESSING_INSTRUCTION = XMLStreamConstants.PROCESSING_INSTRUCTION;
+        private const int CHARACTERS = XMLStreamConstants.CHARACTERS;
+        private const int COMMENT = XMLStreamConstants.COMMENT;
+        private const int START_DOCUMENT = XMLStreamConstants.START_DOCUMENT;
+        private const int END_DOCUMENT = XMLStreamConstants.END_DOCUMENT;
+        private const int ENTITY_REFERENCE = XMLStreamConstants.ENTITY_REFERENCE;
+        private const int ATTRIBUTE = XMLStreamConstants.ATTRIBUTE;
+        private const int DTD = XMLStreamConstants.DTD;
+        private const int CDATA = XMLStreamConstants.CDATA;
+        private const int SPACE = XMLStreamConstants.SPACE;
 
         /// <summary>
         /// Holds all decoding state. Init creates it once, and later Init calls only rebind it to a
@@ -1000,7 +1000,7 @@ namespace Sysalin.FastInfoset
                 // The text is decoded with entry 0 of the built-in algorithm table, whose result
                 // this method casts to byte[]. Changing that table's order changes what this
                 // method decodes.
-                EncodingAlgorithm hexAlgorithm = BuiltInEncodingAlgorithmFactory.table[0];
+                EncodingAlgorithm hexAlgorithm = BuiltInEncodingAlgorithmFactory.table[EncodingAlgorithmIndexes.HEXADECIMAL];
 
                 char[] charText = value.ToCharArray();
                 bytes = (byte[])hexAlgorithm.convertFromCharacters(charText, 0, charText.Length);

@@ -10,7 +10,7 @@ namespace Sysalin.FastInfoset.alphabet
 
         static BuiltInRestrictedAlphabets()
         {
-            table = new char[2][];
+            table = new char[EncodingConstants.RESTRICTED_ALPHABET_BUILTIN_END + 1][];
             // Slots come from the index constants, so changing a constant moves its alphabet to
             // another slot.
             table[RestrictedAlphabet.NUMERIC_CHARACTERS_INDEX] = RestrictedAlphabet.NUMERIC_CHARACTERS.ToCharArray();
