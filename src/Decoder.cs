@@ -976,17 +976,17 @@ namespace Sysalin.FastInfoset
 				
 				case 3: 
 					_identifier = (b & EncodingConstants.INTEGER_2ND_BIT_SMALL_MASK);
-					return ((System.String) (table._array[_identifier]));
+					return table._array[_identifier];
 				
 				
 				case 4: 
 					_identifier = ((b & EncodingConstants.INTEGER_2ND_BIT_MEDIUM_MASK) << 8 | read()) + EncodingConstants.INTEGER_2ND_BIT_SMALL_LIMIT;
-					return ((System.String) (table._array[_identifier]));
+					return table._array[_identifier];
 				
 				
 				case 5: 
 					_identifier = ((b & EncodingConstants.INTEGER_2ND_BIT_LARGE_MASK) << 16 | (read() << 8) | read()) + EncodingConstants.INTEGER_2ND_BIT_MEDIUM_LIMIT;
-					return ((System.String) (table._array[_identifier]));
+					return table._array[_identifier];
 				
 				
 				default: 

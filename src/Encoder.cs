@@ -1785,7 +1785,7 @@ namespace Sysalin.FastInfoset
 			int octet;
 			for (int i = 0; i < octets; i++)
 			{
-				octet = (table[(System.Int32) ch[start++]] << 4) | table[(System.Int32) ch[start++]];
+				octet = (table[ch[start++]] << 4) | table[ch[start++]];
 				// The table gives each character's 4-bit value; a negative entry makes octet negative
 				// and throws.
 				if (octet < 0)
@@ -2415,7 +2415,7 @@ namespace Sysalin.FastInfoset
 		{
 			// Takes the text before the first colon: "a:b:c" gives "a", and a name without a colon
 			// gives an empty string, never null.
-			int i = qName.IndexOf((System.Char) ':');
+			int i = qName.IndexOf(':');
 			System.String prefix = System.String.Empty;
 			if (i != - 1)
 			{

@@ -635,7 +635,7 @@ namespace Sysalin.FastInfoset{
 			EncodingAlgorithm e = _parser.getEncodingAlgorithm();
 			// The test compares references against the built-in base64 instance, and a null
 			// algorithm means the content is already plain characters.
-			if (e == null || (object)e != (object)BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm)
+			if (e == null || e != BuiltInEncodingAlgorithmFactory.base64EncodingAlgorithm)
 			{
 				// from character to base64
 				if (e != null)

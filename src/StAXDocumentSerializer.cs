@@ -949,7 +949,7 @@ namespace Sysalin.FastInfoset
                         // When declarations exist they go first: a byte built from _b and the namespaces
                         // flag, then each pair, then the terminator, and _b is cleared before the element name is
                         // encoded.
-                        write((int)(_b | EncodingConstants.ELEMENT_NAMESPACES_FLAG));
+                        write(_b | EncodingConstants.ELEMENT_NAMESPACES_FLAG);
                         // C# evaluates arguments left to right, so the two increments read prefix
                         // and then URI of each pair.
                         for (int i = 0; i < _namespacesArrayIndex; /*i inc twice*/)

@@ -110,7 +110,7 @@ namespace Sysalin.FastInfoset
 			{
 				// The stored hash is compared first so most non-matching chain entries are skipped
 				// without a string comparison; == on strings compares contents.
-				if (e._hash == hash && ((string) key) == e._key)
+				if (e._hash == hash && key == e._key)
 				{
 					return e._value;
 				}

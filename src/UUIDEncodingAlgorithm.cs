@@ -172,8 +172,8 @@ namespace Sysalin.FastInfoset
 				// grows the list by exactly two.
 				var s = cb.Substring(start, end - start);
 				EnclosingInstance.fromUUIDString(s);
-				longList.Add((object)EnclosingInstance._msb);
-				longList.Add((object)EnclosingInstance._lsb);
+				longList.Add(EnclosingInstance._msb);
+				longList.Add(EnclosingInstance._lsb);
 			}
 		}
 	}

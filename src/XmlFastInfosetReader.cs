@@ -1597,7 +1597,7 @@ namespace Sysalin.FastInfoset
                 }
                 // Buffer.BlockCopy counts in bytes, which here equals elements because both arrays
                 // are byte[]. A buffer too small for index plus the copy length makes it throw.
-                Buffer.BlockCopy((Array)_base64Block, _blockOffset, buffer, index, copyLength);
+                Buffer.BlockCopy(_base64Block, _blockOffset, buffer, index, copyLength);
                 _blockOffset += copyLength;
 
                 decodedDataLength += copyLength;
@@ -1645,7 +1645,7 @@ namespace Sysalin.FastInfoset
                 {
                     copyLength = count;
                 }
-                Buffer.BlockCopy((Array)_base64Block, _blockOffset, buffer, index, copyLength);
+                Buffer.BlockCopy(_base64Block, _blockOffset, buffer, index, copyLength);
                 _blockOffset += copyLength;
 
                 decodedDataLength += copyLength;
