@@ -108,8 +108,7 @@ namespace Sysalin.FastInfoset
 		}
 		public Decoder(System.Xml.XmlNameTable nameTable)
 		{
-			System.Text.UTF8Encoding encoder = new System.Text.UTF8Encoding(true, true);
-			_utf8decoder = encoder.GetDecoder();
+			_utf8decoder = new System.Text.UTF8Encoding(true, true).GetDecoder();
 			
 			this._nameTable = nameTable;
 			
@@ -603,8 +602,7 @@ namespace Sysalin.FastInfoset
 		
 		public System.String decodeOtherString()
 		{
-			int algorithm = decodeNonIdentifyingStringOnFirstBit();
-			switch (algorithm)
+			switch (decodeNonIdentifyingStringOnFirstBit())
 			{
 				
 				case NISTRING_STRING: 

@@ -2216,8 +2216,7 @@ namespace Sysalin.FastInfoset
 			}
 			else
 			{
-				char[] ch = s.ToCharArray();
-				return encodeUTF8String(ch, 0, length);
+				return encodeUTF8String(s.ToCharArray(), 0, length);
 			}
 		}
 		
@@ -2261,8 +2260,7 @@ namespace Sysalin.FastInfoset
 			}
 			else
 			{
-				char[] ch = s.ToCharArray();
-				return encodeUtf16String(ch, 0, length);
+				return encodeUtf16String(s.ToCharArray(), 0, length);
 			}
 		}
 		

@@ -316,7 +316,7 @@ namespace Sysalin.FastInfoset
 				INTEGER_4TH_BIT_LARGE_LARGE_FLAG
 			};
 
-			BINARY_HEADER = new byte[] { (byte) SupportClass.Identity(0xE0L), 0, 0, 1 };
+			BINARY_HEADER = new byte[] { 0xE0, 0, 0, 1 };
 
 			initiateCharacterTables();
 			initiateXMLDeclarationValues();

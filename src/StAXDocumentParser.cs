@@ -711,8 +711,7 @@ namespace Sysalin.FastInfoset{
 		public string ReadAsString()
 		{
 			StringBuilder s = new StringBuilder();
-			T[] c = ReadArray();
-			_ea.convertToCharacters(c, s);
+			_ea.convertToCharacters(ReadArray(), s);
 
 			return s.ToString();
 		}

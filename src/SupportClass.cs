@@ -1,6 +1,6 @@
 /*
  * Small helpers the converted code leans on: a list with an indexed Get, a stream read that reports
- * the end of the stream as -1, an unsigned right shift and an identity for long literals.
+ * the end of the stream as -1 and an unsigned right shift.
  */
 namespace Sysalin.FastInfoset
 {
@@ -33,11 +33,6 @@ namespace Sysalin.FastInfoset
 		public static int URShift(int number, int bits)
 		{
 			return (int) (((uint) number) >> bits);
-		}
-		
-		public static long Identity(long literal)
-		{
-			return literal;
 		}
 	}
 }

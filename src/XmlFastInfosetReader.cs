@@ -1354,8 +1354,7 @@ namespace Sysalin.FastInfoset
                         {
                             // For array targets each piece is an Array whose length adds to the
                             // total. Pieces of 3 and 2 ints give a result of 5.
-                            Array objArray = (Array)obj;
-                            length += objArray.Length;
+                            length += ((Array)obj).Length;
                         }
                         else
                         {
