@@ -84,7 +84,7 @@ namespace Sysalin.FastInfoset
 		
 		static Decoder()
 		{
-			System.String bufferSize = System_Renamed.getProperty(BUFFER_SIZE_SYSTEM_PROPERTY, System.Convert.ToString(_bufferSizeSystemDefault));
+			System.String bufferSize = System.AppContext.GetData(BUFFER_SIZE_SYSTEM_PROPERTY)?.ToString() ?? System.Convert.ToString(_bufferSizeSystemDefault);
 			try
 			{
 				int size = System.Int32.Parse(bufferSize);

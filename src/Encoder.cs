@@ -46,7 +46,7 @@ namespace Sysalin.FastInfoset
 		static Encoder()
 		{
 			_characterEncodingSchemeSystemDefault = UTF_8;
-			System.String ces = Sysalin.FastInfoset.System_Renamed.getProperty(CHARACTER_ENCODING_SCHEME_SYSTEM_PROPERTY, _characterEncodingSchemeSystemDefault);
+			System.String ces = System.AppContext.GetData(CHARACTER_ENCODING_SCHEME_SYSTEM_PROPERTY)?.ToString() ?? _characterEncodingSchemeSystemDefault;
 			if (ces.Equals(UTF_16BE))
 				_characterEncodingSchemeSystemDefault = UTF_16BE;
 		}

@@ -64,7 +64,7 @@ namespace Sysalin.FastInfoset
         /// </summary>
         private static int getIntegerValueFromProperty(string property)
         {
-            string val = Sysalin.FastInfoset.System_Renamed.getProperty(property);
+            string val = AppContext.GetData(property)?.ToString();
             if (val == null)
             {
                 return int.MaxValue;
