@@ -85,7 +85,7 @@ namespace Sysalin.FastInfoset
 		public override Object convertFromCharacters(char[] ch, int start, int length)
 		{
 			System.String s = new System.String(ch, start, length);
-			SupportClass.ListCollectionSupport booleanList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList booleanList = new System.Collections.ArrayList();
 			
 			matchWhiteSpaceDelimitedWords(s, new BooleanWordListener(s, start, booleanList, this));
 			
@@ -98,11 +98,11 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		private class BooleanWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public BooleanWordListener(System.String cb, int start, SupportClass.ListCollectionSupport booleanList, BooleanEncodingAlgorithm enclosingInstance)
+			public BooleanWordListener(System.String cb, int start, System.Collections.ArrayList booleanList, BooleanEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, booleanList, enclosingInstance);
 			}
-			private void  InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport booleanList, BooleanEncodingAlgorithm enclosingInstance)
+			private void  InitBlock(System.String cb, int start, System.Collections.ArrayList booleanList, BooleanEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
@@ -111,7 +111,7 @@ namespace Sysalin.FastInfoset
 			}
 			private System.String cb;
 			private int start;
-			private SupportClass.ListCollectionSupport booleanList;
+			private System.Collections.ArrayList booleanList;
 			private BooleanEncodingAlgorithm enclosingInstance;
 			public BooleanEncodingAlgorithm EnclosingInstance
 			{
@@ -224,13 +224,13 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public bool[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+		public bool[] generateArrayFromList(System.Collections.ArrayList array)
 		{
 			bool[] bdata = new bool[array.Count];
 			for (int i = 0; i < bdata.Length; i++)
 			{
 				// Unboxes each item, so list items must be boxed booleans or the cast throws.
-				bdata[i] = (bool) array.Get(i);
+				bdata[i] = (bool) array[i];
 			}
 			return bdata;
 		}

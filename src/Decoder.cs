@@ -40,9 +40,9 @@ namespace Sysalin.FastInfoset
 		
 		internal bool _vIsInternal;
 		
-		internal SupportClass.ListCollectionSupport _notations;
+		internal System.Collections.ArrayList _notations;
 		
-		internal SupportClass.ListCollectionSupport _unparsedEntities;
+		internal System.Collections.ArrayList _unparsedEntities;
 		
 		internal int _b;
 		internal bool _terminate;
@@ -519,7 +519,7 @@ namespace Sysalin.FastInfoset
 		{
 			if (_notations == null)
 			{
-				_notations = new SupportClass.ListCollectionSupport();
+				_notations = new System.Collections.ArrayList();
 			}
 			else
 			{
@@ -557,7 +557,7 @@ namespace Sysalin.FastInfoset
 		{
 			if (_unparsedEntities == null)
 			{
-				_unparsedEntities = new SupportClass.ListCollectionSupport();
+				_unparsedEntities = new System.Collections.ArrayList();
 			}
 			else
 			{
@@ -1538,7 +1538,7 @@ namespace Sysalin.FastInfoset
 				int c = readBits(bits);
 				if (bits < 8 && c == terminatingValue)
 				{
-					int octetPosition = SupportClass.URShift((i * bits), 3);
+					int octetPosition = (i * bits) >>> 3;
 					if (octetPosition == _octetBufferLength - 1)
 					{
 						//final octet

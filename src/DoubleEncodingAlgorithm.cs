@@ -63,7 +63,7 @@ namespace Sysalin.FastInfoset
 		public override Object convertFromCharacters(char[] ch, int start, int length)
 		{
 			System.String s = new System.String(ch, start, length);
-			SupportClass.ListCollectionSupport doubleList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList doubleList = new System.Collections.ArrayList();
 			
 			matchWhiteSpaceDelimitedWords(s, new DoubleWordListener(s, start, doubleList, this));
 			
@@ -76,11 +76,11 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		private class DoubleWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public DoubleWordListener(System.String cb, int start, SupportClass.ListCollectionSupport doubleList, DoubleEncodingAlgorithm enclosingInstance)
+			public DoubleWordListener(System.String cb, int start, System.Collections.ArrayList doubleList, DoubleEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, doubleList, enclosingInstance);
 			}
-			private void  InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport doubleList, DoubleEncodingAlgorithm enclosingInstance)
+			private void  InitBlock(System.String cb, int start, System.Collections.ArrayList doubleList, DoubleEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
@@ -89,7 +89,7 @@ namespace Sysalin.FastInfoset
 			}
 			private System.String cb;
 			private int start;
-			private SupportClass.ListCollectionSupport doubleList;
+			private System.Collections.ArrayList doubleList;
 			private DoubleEncodingAlgorithm enclosingInstance;
 			public DoubleEncodingAlgorithm EnclosingInstance
 			{
@@ -133,7 +133,7 @@ namespace Sysalin.FastInfoset
 		
 		public double[] decodeFromInputStreamToDoubleArray(System.IO.Stream s)
 		{
-			SupportClass.ListCollectionSupport doubleList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList doubleList = new System.Collections.ArrayList();
 			byte[] b = new byte[DOUBLE_SIZE];
 			
 			int n;
@@ -207,13 +207,13 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public double[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+		public double[] generateArrayFromList(System.Collections.ArrayList array)
 		{
 			double[] ddata = new double[array.Count];
 			for (int i = 0; i < ddata.Length; i++)
 			{
 				// Unboxes each item, so list items must be boxed doubles or the cast throws.
-				ddata[i] = (double) array.Get(i);
+				ddata[i] = (double) array[i];
 			}
 			return ddata;
 		}

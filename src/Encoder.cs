@@ -1667,7 +1667,7 @@ namespace Sysalin.FastInfoset
 			{
 				write(EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_LARGE_FLAG);
 				length -= EncodingConstants.OCTET_STRING_LENGTH_2ND_BIT_MEDIUM_LIMIT;
-				write(SupportClass.URShift(length, 24));
+				write(length >>> 24);
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
 				write(length & 0xFF);
@@ -1733,7 +1733,7 @@ namespace Sysalin.FastInfoset
 			{
 				write(_b | EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_LARGE_FLAG);
 				length -= EncodingConstants.OCTET_STRING_LENGTH_5TH_BIT_MEDIUM_LIMIT;
-				write(SupportClass.URShift(length, 24));
+				write(length >>> 24);
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
 				write(length & 0xFF);
@@ -1924,7 +1924,7 @@ namespace Sysalin.FastInfoset
 			{
 				write(_b | EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_LARGE_FLAG);
 				length -= EncodingConstants.OCTET_STRING_LENGTH_7TH_BIT_MEDIUM_LIMIT;
-				write(SupportClass.URShift(length, 24));
+				write(length >>> 24);
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
 				write(length & 0xFF);
@@ -2139,7 +2139,7 @@ namespace Sysalin.FastInfoset
 			{
 				write(b | constants[EncodingConstants.OCTET_STRING_LENGTH_LARGE_FLAG]);
 				length -= constants[EncodingConstants.OCTET_STRING_LENGTH_MEDIUM_LIMIT];
-				write(SupportClass.URShift(length, 24));
+				write(length >>> 24);
 				write((length >> 16) & 0xFF);
 				write((length >> 8) & 0xFF);
 				write(length & 0xFF);

@@ -63,7 +63,7 @@ namespace Sysalin.FastInfoset
 		public override Object convertFromCharacters(char[] ch, int start, int length)
 		{
 			System.String s = new System.String(ch, start, length);
-			SupportClass.ListCollectionSupport floatList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList floatList = new System.Collections.ArrayList();
 			
 			matchWhiteSpaceDelimitedWords(s, new FloatWordListener(s, start, floatList, this));
 			
@@ -76,11 +76,11 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		private class FloatWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public FloatWordListener(System.String cb, int start, SupportClass.ListCollectionSupport floatList, FloatEncodingAlgorithm enclosingInstance)
+			public FloatWordListener(System.String cb, int start, System.Collections.ArrayList floatList, FloatEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, floatList, enclosingInstance);
 			}
-			private void  InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport floatList, FloatEncodingAlgorithm enclosingInstance)
+			private void  InitBlock(System.String cb, int start, System.Collections.ArrayList floatList, FloatEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
@@ -89,7 +89,7 @@ namespace Sysalin.FastInfoset
 			}
 			private System.String cb;
 			private int start;
-			private SupportClass.ListCollectionSupport floatList;
+			private System.Collections.ArrayList floatList;
 			private FloatEncodingAlgorithm enclosingInstance;
 			public FloatEncodingAlgorithm EnclosingInstance
 			{
@@ -136,7 +136,7 @@ namespace Sysalin.FastInfoset
 		
 		public float[] decodeFromInputStreamToFloatArray(System.IO.Stream s)
 		{
-			SupportClass.ListCollectionSupport floatList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList floatList = new System.Collections.ArrayList();
 			byte[] b = new byte[FLOAT_SIZE];
 			
 			int n;
@@ -170,9 +170,9 @@ namespace Sysalin.FastInfoset
 			for (int i = 0; i < fdata.Length; i++)
 			{
 				int bits = System.BitConverter.SingleToInt32Bits(fdata[i]);
-				s.WriteByte((byte) ((SupportClass.URShift(bits, 24)) & 0xFF));
-				s.WriteByte((byte) ((SupportClass.URShift(bits, 16)) & 0xFF));
-				s.WriteByte((byte) ((SupportClass.URShift(bits, 8)) & 0xFF));
+				s.WriteByte((byte) ((bits >>> 24) & 0xFF));
+				s.WriteByte((byte) ((bits >>> 16) & 0xFF));
+				s.WriteByte((byte) ((bits >>> 8) & 0xFF));
 				s.WriteByte((byte) (bits & 0xFF));
 			}
 		}
@@ -193,9 +193,9 @@ namespace Sysalin.FastInfoset
 			for (int i = astart; i < end; i++)
 			{
 				int bits = System.BitConverter.SingleToInt32Bits(fdata[i]);
-				b[start++] = (byte) ((SupportClass.URShift(bits, 24)) & 0xFF);
-				b[start++] = (byte) ((SupportClass.URShift(bits, 16)) & 0xFF);
-				b[start++] = (byte) ((SupportClass.URShift(bits, 8)) & 0xFF);
+				b[start++] = (byte) ((bits >>> 24) & 0xFF);
+				b[start++] = (byte) ((bits >>> 16) & 0xFF);
+				b[start++] = (byte) ((bits >>> 8) & 0xFF);
 				b[start++] = (byte) (bits & 0xFF);
 			}
 		}
@@ -216,13 +216,13 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public float[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+		public float[] generateArrayFromList(System.Collections.ArrayList array)
 		{
 			float[] fdata = new float[array.Count];
 			for (int i = 0; i < fdata.Length; i++)
 			{
 				// Unboxes each item, so list items must be boxed floats or the cast throws.
-				fdata[i] = (float) array.Get(i);
+				fdata[i] = (float) array[i];
 			}
 			return fdata;
 		}

@@ -63,7 +63,7 @@ namespace Sysalin.FastInfoset
         public override Object convertFromCharacters(char[] ch, int start, int length)
         {
             System.String s = new System.String(ch, start, length);
-            SupportClass.ListCollectionSupport integerList = new SupportClass.ListCollectionSupport();
+            System.Collections.ArrayList integerList = new System.Collections.ArrayList();
 
             matchWhiteSpaceDelimitedWords(s, new IntWordListener(s, start, integerList, this));
 
@@ -76,11 +76,11 @@ namespace Sysalin.FastInfoset
         /// </summary>
         private class IntWordListener : BuiltInEncodingAlgorithm.WordListener
         {
-            public IntWordListener(System.String cb, int start, SupportClass.ListCollectionSupport integerList, IntEncodingAlgorithm enclosingInstance)
+            public IntWordListener(System.String cb, int start, System.Collections.ArrayList integerList, IntEncodingAlgorithm enclosingInstance)
             {
                 InitBlock(cb, start, integerList, enclosingInstance);
             }
-            private void InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport integerList, IntEncodingAlgorithm enclosingInstance)
+            private void InitBlock(System.String cb, int start, System.Collections.ArrayList integerList, IntEncodingAlgorithm enclosingInstance)
             {
                 this.cb = cb;
                 this.start = start;
@@ -89,7 +89,7 @@ namespace Sysalin.FastInfoset
             }
             private System.String cb;
             private int start;
-            private SupportClass.ListCollectionSupport integerList;
+            private System.Collections.ArrayList integerList;
             private IntEncodingAlgorithm enclosingInstance;
             public IntEncodingAlgorithm EnclosingInstance
             {
@@ -136,7 +136,7 @@ namespace Sysalin.FastInfoset
 
         public int[] decodeFromInputStreamToIntArray(System.IO.Stream s)
         {
-            SupportClass.ListCollectionSupport integerList = new SupportClass.ListCollectionSupport();
+            System.Collections.ArrayList integerList = new System.Collections.ArrayList();
             byte[] b = new byte[INT_SIZE];
 
             int n;
@@ -172,9 +172,9 @@ namespace Sysalin.FastInfoset
                 int integer = idata[i];
                 // Each byte is masked before the cast, so negative values encode fine: -1 writes
                 // four 0xFF bytes.
-                s.WriteByte((byte)((SupportClass.URShift(integer, 24)) & 0xFF));
-                s.WriteByte((byte)((SupportClass.URShift(integer, 16)) & 0xFF));
-                s.WriteByte((byte)((SupportClass.URShift(integer, 8)) & 0xFF));
+                s.WriteByte((byte)((integer >>> 24) & 0xFF));
+                s.WriteByte((byte)((integer >>> 16) & 0xFF));
+                s.WriteByte((byte)((integer >>> 8) & 0xFF));
                 s.WriteByte((byte)((integer) & 0xFF));
             }
         }
@@ -194,9 +194,9 @@ namespace Sysalin.FastInfoset
             for (int j = istart; j < i; j++)
             {
                 int integer = idata[j];
-                b[start++] = (byte)((SupportClass.URShift(integer, 24)) & 0xFF);
-                b[start++] = (byte)((SupportClass.URShift(integer, 16)) & 0xFF);
-                b[start++] = (byte)((SupportClass.URShift(integer, 8)) & 0xFF);
+                b[start++] = (byte)((integer >>> 24) & 0xFF);
+                b[start++] = (byte)((integer >>> 16) & 0xFF);
+                b[start++] = (byte)((integer >>> 8) & 0xFF);
                 b[start++] = (byte)(integer & 0xFF);
             }
         }
@@ -217,13 +217,13 @@ namespace Sysalin.FastInfoset
             }
         }
 
-        public int[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+        public int[] generateArrayFromList(System.Collections.ArrayList array)
         {
             int[] idata = new int[array.Count];
             for (int i = 0; i < idata.Length; i++)
             {
                 // Unboxes each item, so list items must be boxed ints or the cast throws.
-                idata[i] = (int)array.Get(i);
+                idata[i] = (int)array[i];
             }
             return idata;
         }

@@ -73,9 +73,9 @@ namespace Sysalin.FastInfoset
 		public static int hashHash(int h)
 		{
 			h += ~ (h << 9);
-			h ^= SupportClass.URShift(h, 14);
+			h ^= h >>> 14;
 			h += (h << 4);
-			h ^= SupportClass.URShift(h, 10);
+			h ^= h >>> 10;
 			return h;
 		}
 		

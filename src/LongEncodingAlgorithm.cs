@@ -64,7 +64,7 @@ namespace Sysalin.FastInfoset
 		public override Object convertFromCharacters(char[] ch, int start, int length)
 		{
 			System.String s = new System.String(ch, start, length);
-			SupportClass.ListCollectionSupport longList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList longList = new System.Collections.ArrayList();
 			
 			matchWhiteSpaceDelimitedWords(s, new LongWordListener(s, start, longList, this));
 			
@@ -77,11 +77,11 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		private class LongWordListener : BuiltInEncodingAlgorithm.WordListener
 		{
-			public LongWordListener(System.String cb, int start, SupportClass.ListCollectionSupport longList, LongEncodingAlgorithm enclosingInstance)
+			public LongWordListener(System.String cb, int start, System.Collections.ArrayList longList, LongEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, longList, enclosingInstance);
 			}
-			private void  InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport longList, LongEncodingAlgorithm enclosingInstance)
+			private void  InitBlock(System.String cb, int start, System.Collections.ArrayList longList, LongEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
@@ -90,7 +90,7 @@ namespace Sysalin.FastInfoset
 			}
 			private System.String cb;
 			private int start;
-			private SupportClass.ListCollectionSupport longList;
+			private System.Collections.ArrayList longList;
 			private LongEncodingAlgorithm enclosingInstance;
 			public LongEncodingAlgorithm EnclosingInstance
 			{
@@ -134,7 +134,7 @@ namespace Sysalin.FastInfoset
 		
 		public long[] decodeFromInputStreamToLongArray(System.IO.Stream s)
 		{
-			SupportClass.ListCollectionSupport longList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList longList = new System.Collections.ArrayList();
 			byte[] b = new byte[LONG_SIZE];
 			
 			int n;
@@ -209,13 +209,13 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public long[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+		public long[] generateArrayFromList(System.Collections.ArrayList array)
 		{
 			long[] ldata = new long[array.Count];
 			for (int i = 0; i < ldata.Length; i++)
 			{
 				// Unboxes each item, so list items must be boxed longs or the cast throws.
-				ldata[i] = (long) array.Get(i);
+				ldata[i] = (long) array[i];
 			}
 			return ldata;
 		}

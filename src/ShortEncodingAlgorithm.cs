@@ -52,7 +52,7 @@ namespace Sysalin.FastInfoset
 			// Word offsets reported by the listener are relative to this substring, which starts
 			// at ch[start].
 			System.String text = new System.String(ch, start, length);
-			SupportClass.ListCollectionSupport shortList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList shortList = new System.Collections.ArrayList();
 			matchWhiteSpaceDelimitedWords(text, new ShortWordListener(text, start, shortList, this));
 			return generateArrayFromList(shortList);
 		}
@@ -79,7 +79,7 @@ namespace Sysalin.FastInfoset
 		
 		public short[] decodeFromInputStreamToShortArray(System.IO.Stream s)
 		{
-			SupportClass.ListCollectionSupport shortList = new SupportClass.ListCollectionSupport();
+			System.Collections.ArrayList shortList = new System.Collections.ArrayList();
 			
 			byte[] b = new byte[SHORT_SIZE];
 			while (true)
@@ -120,7 +120,7 @@ namespace Sysalin.FastInfoset
 			{
 				int v = idata[i];
 				// High byte first, matching the decoders, so -2 is written as 0xFF and then 0xFE.
-				s.WriteByte((System.Byte) ((SupportClass.URShift(v, 8)) & 0xFF));
+				s.WriteByte((System.Byte) ((v >>> 8) & 0xFF));
 				s.WriteByte((System.Byte) (v & 0xFF));
 			}
 		}
@@ -139,7 +139,7 @@ namespace Sysalin.FastInfoset
 			for (int i = istart; i < end; i++)
 			{
 				short value = sdata[i];
-				b[start++] = (System.Byte) ((SupportClass.URShift((int) value, 8)) & 0xFF);
+				b[start++] = (System.Byte) ((value >>> 8) & 0xFF);
 				b[start++] = (System.Byte) (value & 0xFF);
 			}
 		}
@@ -157,14 +157,14 @@ namespace Sysalin.FastInfoset
 			}
 		}
 		
-		public short[] generateArrayFromList(SupportClass.ListCollectionSupport array)
+		public short[] generateArrayFromList(System.Collections.ArrayList array)
 		{
 			short[] sarray = new short[array.Count];
 			for (int i = 0; i < sarray.Length; i++)
 			{
 				// Each list element is unboxed as a short, so only shorts may be added to the
 				// list.
-				sarray[i] = (short) array.Get(i);
+				sarray[i] = (short) array[i];
 			}
 			return sarray;
 		}
@@ -173,10 +173,10 @@ namespace Sysalin.FastInfoset
 		{
 			private System.String cb;
 			private int start;
-			private SupportClass.ListCollectionSupport shortList;
+			private System.Collections.ArrayList shortList;
 			private ShortEncodingAlgorithm enclosingInstance;
 			
-			private void  InitBlock(System.String cb, int start, SupportClass.ListCollectionSupport shortList, ShortEncodingAlgorithm enclosingInstance)
+			private void  InitBlock(System.String cb, int start, System.Collections.ArrayList shortList, ShortEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
@@ -191,7 +191,7 @@ namespace Sysalin.FastInfoset
 				}
 				
 			}
-			public ShortWordListener(System.String cb, int start, SupportClass.ListCollectionSupport shortList, ShortEncodingAlgorithm enclosingInstance)
+			public ShortWordListener(System.String cb, int start, System.Collections.ArrayList shortList, ShortEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, shortList, enclosingInstance);
 			}

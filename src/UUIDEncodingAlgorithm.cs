@@ -57,7 +57,7 @@ namespace Sysalin.FastInfoset
 		{
 			// The listener's word offsets are applied to this copy, not to ch.
 			var s = new string(ch, start, length);
-			var list = new SupportClass.ListCollectionSupport();
+			var list = new System.Collections.ArrayList();
 
 			matchWhiteSpaceDelimitedWords(s, new UUIDWordListener(s, start, list, this));
 
@@ -142,15 +142,15 @@ namespace Sysalin.FastInfoset
 		{
 			private string cb;
 			private int start;
-			private SupportClass.ListCollectionSupport longList;
+			private System.Collections.ArrayList longList;
 			private UUIDEncodingAlgorithm enclosingInstance;
 
-			public UUIDWordListener(string cb, int start, SupportClass.ListCollectionSupport longList, UUIDEncodingAlgorithm enclosingInstance)
+			public UUIDWordListener(string cb, int start, System.Collections.ArrayList longList, UUIDEncodingAlgorithm enclosingInstance)
 			{
 				InitBlock(cb, start, longList, enclosingInstance);
 			}
 
-			private void InitBlock(string cb, int start, SupportClass.ListCollectionSupport longList, UUIDEncodingAlgorithm enclosingInstance)
+			private void InitBlock(string cb, int start, System.Collections.ArrayList longList, UUIDEncodingAlgorithm enclosingInstance)
 			{
 				this.cb = cb;
 				this.start = start;
