@@ -14,10 +14,10 @@ namespace Sysalin.FastInfoset
 		
 		public int start;
 		
-		public int length_Renamed_Field;
+		public int length;
 		
 		/// <summary>
-		/// Zero means not yet computed; set_Renamed resets it whenever the window moves.
+		/// Zero means not yet computed; set resets it whenever the window moves.
 		/// </summary>
 		internal int _hash = 0;
 		
@@ -27,10 +27,10 @@ namespace Sysalin.FastInfoset
 		
 		public CharArray(char[] _ch, int _start, int _length, bool copy)
 		{
-			set_Renamed(_ch, _start, _length, copy);
+			set(_ch, _start, _length, copy);
 		}
 		
-		public void  set_Renamed(char[] _ch, int _start, int _length, bool copy)
+		public void  set(char[] _ch, int _start, int _length, bool copy)
 		{
 			// With copy the window owns a fresh array starting at 0; otherwise it aliases the
 			// caller's array, whose contents it then reflects.
@@ -38,14 +38,14 @@ namespace Sysalin.FastInfoset
 			{
 				ch = new char[_length];
 				start = 0;
-				length_Renamed_Field = _length;
+				length = _length;
 				System.Buffer.BlockCopy(_ch, _start * 2, ch, 0, _length * 2);
 			}
 			else
 			{
 				ch = _ch;
 				start = _start;
-				length_Renamed_Field = _length;
+				length = _length;
 			}
 			_hash = 0;
 		}
@@ -56,15 +56,15 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		public void  cloneArray()
 		{
-			char[] c = new char[length_Renamed_Field];
-			System.Buffer.BlockCopy(ch, start * 2, c, 0, length_Renamed_Field * 2);
+			char[] c = new char[length];
+			System.Buffer.BlockCopy(ch, start * 2, c, 0, length * 2);
 			ch = c;
 			start = 0;
 		}
 		
 		public override System.String ToString()
 		{
-			return new System.String(ch, start, length_Renamed_Field);
+			return new System.String(ch, start, length);
 		}
 		
 		public override int GetHashCode()
@@ -73,7 +73,7 @@ namespace Sysalin.FastInfoset
 			// recomputed on every call.
 			if (_hash == 0)
 			{
-				for (int i = start; i < start + length_Renamed_Field; i++)
+				for (int i = start; i < start + length; i++)
 				{
 					_hash = 31 * _hash + ch[i];
 				}
@@ -99,9 +99,9 @@ namespace Sysalin.FastInfoset
 		{
 			if (this == cha)
 				return true;
-			if (length_Renamed_Field == cha.length_Renamed_Field)
+			if (length == cha.length)
 			{
-				int n = length_Renamed_Field;
+				int n = length;
 				int i = start;
 				int j = cha.start;
 				while (n-- != 0)
@@ -119,9 +119,9 @@ namespace Sysalin.FastInfoset
 		/// </summary>
 		public bool equalsCharArray(char[] ch, int start, int length)
 		{
-			if (length_Renamed_Field == length)
+			if (this.length == length)
 			{
-				int n = length_Renamed_Field;
+				int n = this.length;
 				int i = this.start;
 				int j = start;
 				while (n-- != 0)
@@ -146,9 +146,9 @@ namespace Sysalin.FastInfoset
 			{
 				CharArray cb = (CharArray) obj;
 				
-				if (length_Renamed_Field == cb.length_Renamed_Field)
+				if (length == cb.length)
 				{
-					int n = length_Renamed_Field;
+					int n = length;
 					int i = start;
 					int j = cb.start;
 					while (n-- != 0)
@@ -161,11 +161,6 @@ namespace Sysalin.FastInfoset
 			}
 			
 			return false;
-		}
-		
-		public int length()
-		{
-			return length_Renamed_Field;
 		}
 		
 		public char charAt(int index)

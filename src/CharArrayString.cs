@@ -21,7 +21,7 @@ namespace Sysalin.FastInfoset
 			{
 				ch = _s.ToCharArray();
 				start = 0;
-				length_Renamed_Field = ch.Length;
+				length = ch.Length;
 			}
 		}
 		
@@ -54,9 +54,9 @@ namespace Sysalin.FastInfoset
 			{
 				CharArray cb = (CharArray) obj;
 				
-				if (length_Renamed_Field == cb.length_Renamed_Field)
+				if (length == cb.length)
 				{
-					int n = length_Renamed_Field;
+					int n = length;
 					int i = start;
 					int j = cb.start;
 					while (n-- != 0)

@@ -173,7 +173,7 @@ namespace Sysalin.FastInfoset
 		public CharArray Get(int i)
 		{
 			_charArray.start = _offset[i];
-			_charArray.length_Renamed_Field = _length[i];
+			_charArray.length = _length[i];
 			return _charArray;
 		}
 		

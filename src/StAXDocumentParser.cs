@@ -383,7 +383,7 @@ namespace Sysalin.FastInfoset{
 					index = (read() << 16 | read() << 8 | read()) + EncodingConstants.INTEGER_4TH_BIT_LARGE_LIMIT;
 				}
 				CharArray ca = _characterContentChunkTable.Get(index);
-				setCharacters(ca.ch, ca.start, ca.length_Renamed_Field);
+				setCharacters(ca.ch, ca.start, ca.length);
 				return _eventType = XMLStreamConstants.CHARACTERS;
 			}
 			
