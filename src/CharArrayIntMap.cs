@@ -232,7 +232,7 @@ namespace Sysalin.FastInfoset
 		/// number of keys in this map reaches its threshold.
 		/// 
 		/// If current capacity is MAXIMUM_CAPACITY, this method does not
-		/// resize the map, but sets threshold to Integer.MAX_VALUE.
+		/// resize the map, but sets threshold to Int32.MaxValue.
 		/// This has the effect of preventing future calls.
 		/// 
 		/// </summary>

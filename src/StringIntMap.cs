@@ -184,7 +184,7 @@ namespace Sysalin.FastInfoset
 		/// At MAXIMUM_CAPACITY the table keeps its size and the threshold is raised to
 		/// int.MaxValue, so no further growth is tried.
 		/// </summary>
-		new internal void  resize(int newCapacity)
+		internal void  resize(int newCapacity)
 		{
 			_capacity = newCapacity;
 			Entry[] oldTable = _table;

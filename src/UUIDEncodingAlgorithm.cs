@@ -70,7 +70,7 @@ namespace Sysalin.FastInfoset
 		/// <param name="data">
 		/// The data to be converted.</param>
 		/// <param name="s"> 
-		/// The StringBuffer for appending the converted characters.</param>
+		/// The StringBuilder for appending the converted characters.</param>
 		/// </summary>
 		public override void convertToCharacters(System.Object data, System.Text.StringBuilder s)
 		{
