@@ -946,9 +946,9 @@ namespace Sysalin.FastInfoset
                     }
                     if (_namespacesArrayIndex > 0)
                     {
-                        // When declarations exist they go first: a byte built from _b and the namespaces
-                        // flag, then each pair, then the terminator, and _b is cleared before the element name is
-                        // encoded.
+                        // When declarations exist they go first: a byte built from _b and the
+                        // namespaces flag, then each pair, then the terminator, and _b is cleared
+                        // before the element name is encoded.
                         write(_b | EncodingConstants.ELEMENT_NAMESPACES_FLAG);
                         // C# evaluates arguments left to right, so the two increments read prefix
                         // and then URI of each pair.
